@@ -1,0 +1,350 @@
+using PAY.Client.Utils;
+using PAY.Client.Views.Sys;
+using Microsoft.Practices.Prism.Commands;
+using System;
+using System.Data;
+using System.Linq;
+using System.Windows;
+using static PAY.Client.Models.VisibilityModel;
+
+namespace PAY.Client.ViewModels.Sys
+{
+    public class OrganizationListViewModel : Microsoft.Practices.Prism.ViewModel.NotificationObject
+    {
+        public DelegateCommand AddCommand { get; private set; }
+        public DelegateCommand DeleteCommand { get; private set; }
+        public DelegateCommand UpdateCommand { get; private set; }
+        /// <summary>
+        /// 双击修改
+        /// </summary>
+        public DelegateCommand MouseDoubleClickModifyCommand { get; private set; }
+
+        /// <summary>
+        /// 搜索处理
+        /// </summary>
+        public Action<string> SearchAction { get; set; }
+
+        private string _isHiddenAddCommand;
+        public string IsHiddenAddCommand
+        {
+            get { return _isHiddenAddCommand; }
+            set
+            {
+                _isHiddenAddCommand = value;
+                RaisePropertyChanged("IsHiddenAddCommand");
+            }
+        }
+
+        private string _isHiddenUpdateCommand;
+        public string IsHiddenUpdateCommand
+        {
+            get { return _isHiddenUpdateCommand; }
+            set
+            {
+                _isHiddenUpdateCommand = value;
+                RaisePropertyChanged("IsHiddenUpdateCommand");
+            }
+        }
+
+        private string _isHiddenDeleteCommand;
+        public string IsHiddenDeleteCommand
+        {
+            get { return _isHiddenDeleteCommand; }
+            set
+            {
+                _isHiddenDeleteCommand = value;
+                RaisePropertyChanged("IsHiddenDeleteCommand");
+            }
+        }
+
+        /// <summary>
+        /// 是否Loading
+        /// </summary>
+        private bool _isLoading = false;
+        public bool IsLoading
+        {
+            get
+            {
+                return _isLoading;
+            }
+            set
+            {
+                _isLoading = value;
+                RaisePropertyChanged("IsLoading");
+            }
+        }
+
+        /// <summary>
+        /// 数据集展示列表
+        /// </summary>
+        private DataTable _dataTable;
+        public DataTable DataTable
+        {
+            get
+            {
+                return _dataTable;
+            }
+            set
+            {
+                _dataTable = value;
+                RaisePropertyChanged("DataTable");
+            }
+        }
+
+        /// <summary>
+        /// 当前行
+        /// </summary>
+        private DataRowView _row;
+        public DataRowView Row
+        {
+            get
+            {
+                return _row;
+            }
+            set
+            {
+                _row = value;
+                RaisePropertyChanged("Row");
+            }
+        }
+
+        public OrganizationListViewModel()
+        {
+            this.IsHiddenAddCommand = COLLAPSED;
+            this.IsHiddenUpdateCommand = COLLAPSED;
+            this.IsHiddenDeleteCommand = COLLAPSED;
+            if (UserPermition.HasPermition(Language.TryGet("Lang.RolePermissionsSetting.AddOrganization")))
+            {
+                this.IsHiddenAddCommand = VISIBLE;
+            }
+            if (UserPermition.HasPermition(Language.TryGet("Lang.RolePermissionsSetting.UpdateOrganization")))
+            {
+                this.IsHiddenUpdateCommand = VISIBLE;
+            }
+            if (UserPermition.HasPermition(Language.TryGet("Lang.RolePermissionsSetting.DeleteOrganization")))
+            {
+                this.IsHiddenDeleteCommand = VISIBLE;
+            }
+            Query();
+            this.AddCommand = new DelegateCommand(Add);
+            this.DeleteCommand = new DelegateCommand(Delete);
+            this.UpdateCommand = new DelegateCommand(Update);
+            this.MouseDoubleClickModifyCommand = new DelegateCommand(Update);
+
+            this.SearchAction = Search;
+        }
+
+        /// <summary>
+        /// 查询
+        /// </summary>
+        public void Search(string str)
+        {
+            string where = "";
+            if (string.IsNullOrEmpty(str))
+            {
+                where = "where 1=1";
+
+            }
+            else
+            {
+                string keyword = str.ToUpper().Replace("'", "''");
+                where = string.Format(@"where o.name like '%{0}%' or o.alias like '%{1}%'   or o.address like '%{2}%'   or o.contact like '%{3}%'", keyword, keyword, keyword, keyword);
+            }
+            try
+            {
+                string sql = string.Format(@"
+                                 select
+	                                o. id,
+	                                o. name,
+	                                o. alias,
+	                                o. type,
+	                                o.address,
+	                                o.contact,
+                                    to_char(o.create_date,'yyyy-mm-dd hh24:mi') as create_date,
+	                                o.phone
+                                from
+	                                t_organization o
+                                {0}  order by o.id  desc
+                            ", where);
+                if (!string.IsNullOrEmpty(sql))
+                {
+                    System.ComponentModel.BackgroundWorker bwAPI = new System.ComponentModel.BackgroundWorker();
+                    bwAPI.DoWork += (sender, e) =>
+                    {
+                        try
+                        {
+                            DataTable = null;
+                            IsLoading = true;
+                            DataTable dataTable = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
+                            e.Result = dataTable;
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                        }
+                    };
+                    bwAPI.RunWorkerCompleted += (sender, e) =>
+                    {
+                        DataTable = (DataTable)e.Result;
+                        IsLoading = false;
+                    };
+                    bwAPI.RunWorkerAsync();
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 查询
+        /// </summary>
+        public void Query()
+        {
+            try
+            {
+                string sql = @"
+                                select
+	                                o. id,
+	                                o. name,
+	                                o. alias,
+	                                o. type,
+	                                o.address,
+	                                o.contact,
+                                    to_char(o.create_date,'yyyy-mm-dd hh24:mi') as create_date,
+	                                o.phone
+                                from
+	                                t_organization o order by o.id  desc
+                            ";
+                if (!string.IsNullOrEmpty(sql))
+                {
+                    System.ComponentModel.BackgroundWorker bwAPI = new System.ComponentModel.BackgroundWorker();
+                    bwAPI.DoWork += (sender, e) =>
+                    {
+                        try
+                        {
+                            DataTable = null;
+                            IsLoading = true;
+                            DataTable dataTable = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
+                            e.Result = dataTable;
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message);
+                        }
+                    };
+                    bwAPI.RunWorkerCompleted += (sender, e) =>
+                    {
+                        DataTable = (DataTable)e.Result;
+                        IsLoading = false;
+                    };
+                    bwAPI.RunWorkerAsync();
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 添加
+        /// </summary>
+        public void Add()
+        {
+            try
+            {
+                OrganizationAddWindow win = new OrganizationAddWindow();
+                (win.DataContext as OrganizationAddViewModel).Id = null;
+                var result = win.ShowDialog();
+                if (result == true)
+                {
+                    Query();
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// 修改回调
+        /// </summary>
+        public void Update()
+        {
+            int? Id = null;
+            if (Row != null)
+            {
+                Id = Converter.Convert<int?>(Row["ID"]);
+                OrganizationAddWindow win = new OrganizationAddWindow();
+                (win.DataContext as OrganizationAddViewModel).Id = Id;
+                var result = win.ShowDialog();
+                if (result == true)
+                {
+                    Query();
+                }
+            }
+            else
+            {
+                MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
+            }
+        }
+
+        /// <summary>
+        /// 删除
+        /// </summary>
+        public void Delete()
+        {
+            try
+            {
+                var checks = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).Select(i => i["ID"].ToString()).ToList();
+                if (checks.Count > 0)
+                {
+                    MessageBoxResult result = MessageBox.Show(Language.Get("Lang.ConfirmDeleteSelected", "Lang.Organization"), Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question);
+                    if (result == MessageBoxResult.OK)
+                    {
+                        {
+                            var arr = new System.Collections.Generic.List<dynamic>();
+                            foreach (var item in checks)
+                            {
+                                System.Collections.Generic.Dictionary<string, long> data = new System.Collections.Generic.Dictionary<string, long>();
+                                data.Add("id", long.Parse(item.ToString()));
+                                arr.Add(data);
+                            }
+                            try
+                            {
+                                string jsonData = Newtonsoft.Json.JsonConvert.SerializeObject(arr);
+                                var ret = DataRequest.Post<int?>("/organization/delete", jsonData);
+                                if (ret.Status == "success")
+                                {
+                                    MessageBox.Show(Language.Get("Lang.DeleteSuccess"));
+                                    Query();
+                                }
+                                else
+                                {
+                                    MessageBox.Show(Language.Get("Lang.DeleteFailed") + " " + ret.Message);
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                MessageBox.Show(ex.Message);
+                                return;
+                            }
+
+                        }
+                    }
+                }
+                else
+                {
+                    MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+        }
+    }
+}
