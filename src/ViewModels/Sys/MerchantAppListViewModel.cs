@@ -7,7 +7,6 @@ using PAY.Client.Views.Sys;
 using System.Windows;
 using System.Data;
 using System;
-using PAY.Client.Models.Admin;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;

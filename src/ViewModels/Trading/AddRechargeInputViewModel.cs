@@ -16,7 +16,6 @@ using PAY.Client.Ext;
 using System.ComponentModel;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
-using PAY.Client.Views.Account;
 using System.Reflection;
 
 namespace PAY.Client.ViewModels.Trading

@@ -13,7 +13,6 @@ using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
-using W.Core;
 
 namespace PAY.Client.ViewModels.Trading
 {

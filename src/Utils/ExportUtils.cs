@@ -7,7 +7,7 @@ using System.Data;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace TELREBEX.Client.Utils
+namespace PAY.Client.Utils
 {
     public class ExportUtils
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 
-namespace TELREBEX.Client.Utils
+namespace PAY.Client.Utils
 {
     /// <summary>
     /// 资源管理
