@@ -10,6 +10,7 @@ using PAY.Client.Utils;
 using PAY.Client.Models;
 using PAY.Client.Views;
 using Export;
+using PAY.Client.Data;
 
 namespace PAY.Client.ViewModels.Customer
 {
@@ -319,6 +320,7 @@ namespace PAY.Client.ViewModels.Customer
             NextPageCommand = new DelegateCommand(NextPageAction);
             LastPageCommand = new DelegateCommand(LastPageAction);
             SelectPageSizeCommand = new DelegateCommand(SelectPageSizeAction);
+            PageSize = new EnumProvider().PageNumber[1].Value.Value;
             CurrentPage = 1;
         }
         #endregion

@@ -13,6 +13,7 @@ using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
+using PAY.Client.Data;
 
 namespace PAY.Client.ViewModels.Trading
 {
@@ -138,6 +139,7 @@ namespace PAY.Client.ViewModels.Trading
 
             // The first query targets page 1. The setter only raises PropertyChanged when the
             // value actually changes.
+            PageSize = new EnumProvider().PageNumber[1].Value.Value;
             CurrentPage = 1;
         }
 

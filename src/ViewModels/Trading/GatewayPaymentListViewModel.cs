@@ -10,6 +10,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Windows;
+using PAY.Client.Data;
 
 namespace PAY.Client.ViewModels.Trading
 {
@@ -140,6 +141,7 @@ namespace PAY.Client.ViewModels.Trading
             LastPageCommand = new DelegateCommand(LastPageAction);
             SelectPageSizeCommand = new DelegateCommand(SelectPageSizeAction);
             // Starts at page 1, so the first page query skips no rows.
+            PageSize = new EnumProvider().PageNumber[1].Value.Value;
             CurrentPage = 1;
         }
 

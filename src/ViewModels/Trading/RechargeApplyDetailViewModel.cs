@@ -451,7 +451,7 @@ namespace PAY.Client.ViewModels.Trading
                             if (collection_account.Equals(bankData.Account) || collection_account.Equals(bankData.BankName))
                             {
                                 resultBankAccount = bankData.BankName;
-                                resultAccount = bankData.BankName;
+                                resultAccount = bankData.Account;
                             }
                         }
                         // These keys are added before Data is assigned, so bindings see them as

@@ -256,7 +256,7 @@
              set
              {
                  this._visible = value;
-                 RaisePropertyChanged("visible");
+                 RaisePropertyChanged("Visible");
              }
          }
  

@@ -15,6 +15,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
+using PAY.Client.Data;
 
 namespace PAY.Client.ViewModels.Trading
 {
@@ -87,6 +88,7 @@ namespace PAY.Client.ViewModels.Trading
             SelectPageSizeCommand = new DelegateCommand(SelectPageSizeAction);
 
 
+            PageSize = new EnumProvider().PageNumber[1].Value.Value;
             CurrentPage = 1;
         }
         public string Amount

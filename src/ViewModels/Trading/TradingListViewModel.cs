@@ -16,6 +16,7 @@ using System.Windows.Controls;
 
 using System.Text.RegularExpressions;
 using Export;
+using PAY.Client.Data;
 
 namespace PAY.Client.ViewModels.Trading
 {
@@ -62,8 +63,8 @@ namespace PAY.Client.ViewModels.Trading
             SaveSelectedCommand = new DelegateCommand(SaveSelected);
             ReturnCommand = new DelegateCommand(Return);
 
-            // Paging starts on page 1. PageSize stays 0 until the view sets it, and Query divides
-            // by PageSize, so a query run before that throws and only shows the error message.
+            // Paging starts on page 1 with the default page size.
+            PageSize = new EnumProvider().PageNumber[1].Value.Value;
             CurrentPage = 1;
 
         }
