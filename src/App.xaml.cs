@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows;
@@ -25,6 +26,12 @@ namespace PAY.Client
             CheckIsLogined();
             base.OnStartup(e);
             PAY.Client.Properties.Resources.Culture = new CultureInfo("zh-CN");
+
+            // 语言资源放入应用资源，供界面和 ResourceUtils 查找
+            foreach (DictionaryEntry entry in PAY.Client.Properties.Resources.ResourceManager.GetResourceSet(PAY.Client.Properties.Resources.Culture, true, true))
+            {
+                Resources[entry.Key] = entry.Value;
+            }
 
             // This is a process-wide default for JsonConvert calls that pass no settings of their
             // own.
