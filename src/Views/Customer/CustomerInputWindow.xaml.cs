@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Controls;
+using PAY.Client.ViewModels.Customer;
 
 namespace PAY.Client.Views.Customer
 {
@@ -10,6 +12,16 @@ namespace PAY.Client.Views.Customer
         public CustomerInputWindow()
         {
             InitializeComponent();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((CustomerInputViewModel)DataContext).QueryCommand.Execute();
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((CustomerInputViewModel)DataContext).Data["PASSWORD"] = ((PasswordBox)sender).Password;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
+using PAY.Client.ViewModels.Customer;
 
 namespace PAY.Client.Views.Customer
 {
@@ -11,6 +12,11 @@ namespace PAY.Client.Views.Customer
         public CustomerSelectWindow()
         {
             InitializeComponent();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((CustmerSelectViewModel)DataContext).LoadedCommand.Execute();
         }
 
         // 选择结果（确定后由 CustmerSelectViewModel.OK 填写）

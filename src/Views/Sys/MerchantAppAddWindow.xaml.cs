@@ -1,4 +1,5 @@
 using System.Windows;
+using PAY.Client.ViewModels.Sys;
 
 namespace PAY.Client.Views.Sys
 {
@@ -10,6 +11,11 @@ namespace PAY.Client.Views.Sys
         public MerchantAppAddWindow()
         {
             InitializeComponent();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((MerchantAppAddViewModel)DataContext).QueryCommand.Execute();
         }
     }
 }

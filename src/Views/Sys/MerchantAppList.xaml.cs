@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using PAY.Client.ViewModels.Sys;
 
 namespace PAY.Client.Views.Sys
 {
@@ -10,6 +12,11 @@ namespace PAY.Client.Views.Sys
         public MerchantAppList()
         {
             InitializeComponent();
+        }
+
+        private void Search_Click(object sender, RoutedEventArgs e)
+        {
+            ((MerchantAppListViewModel)DataContext).SearchAction(txtSearch.Text);
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Controls;
+using PAY.Client.ViewModels.Sys;
 
 namespace PAY.Client.Views.Sys
 {
@@ -10,6 +12,16 @@ namespace PAY.Client.Views.Sys
         public UserManagementAddWindow()
         {
             InitializeComponent();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((UserManagementAddViewModel)DataContext).QueryCommand.Execute();
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((UserManagementAddViewModel)DataContext).Data["PASSWORD"] = ((PasswordBox)sender).Password;
         }
     }
 }

@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Controls;
+using PAY.Client.ViewModels.Sys;
 
 namespace PAY.Client.Views.Sys
 {
@@ -10,6 +12,16 @@ namespace PAY.Client.Views.Sys
         public UserSettingPpasswordWindow()
         {
             InitializeComponent();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((UserSettingPpasswordViewModel)DataContext).QueryCommand.Execute();
+        }
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((UserSettingPpasswordViewModel)DataContext).PassWord = ((PasswordBox)sender).Password;
         }
     }
 }
