@@ -16,5 +16,25 @@ namespace PAY.Client.ViewModels.Trading
         {
             InitializeComponent();
         }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((AddRechargeInputViewModel)DataContext).LoadedCommand.Execute();
+        }
+
+        private void Image1_DragEnter(object sender, DragEventArgs e)
+        {
+            ((AddRechargeInputViewModel)DataContext).ImageDragEnterCommand.Execute(new PAY.Client.Ext.ExCommandParameter { Sender = sender, EventArgs = e });
+        }
+
+        private void Currency_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((AddRechargeInputViewModel)DataContext).CurrencyClickCommand.Execute();
+        }
+
+        private void BankName_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ((AddRechargeInputViewModel)DataContext).BankNameClickCommand.Execute();
+        }
     }
 }

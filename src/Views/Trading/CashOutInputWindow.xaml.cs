@@ -1,4 +1,5 @@
 using System.Windows;
+using PAY.Client.ViewModels.Trading;
 
 namespace PAY.Client.Views.Trading
 {
@@ -10,6 +11,11 @@ namespace PAY.Client.Views.Trading
         public CashOutInputWindow()
         {
             InitializeComponent();
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            ((CashOutInputViewModel)DataContext).QueryCommand.Execute();
         }
     }
 }

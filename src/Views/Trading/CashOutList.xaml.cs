@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using PAY.Client.ViewModels.Trading;
 
 namespace PAY.Client.Views.Trading
 {
@@ -10,6 +12,31 @@ namespace PAY.Client.Views.Trading
         public CashOutList()
         {
             InitializeComponent();
+        }
+
+        private void Pager_FirstPage(object sender, RoutedEventArgs e)
+        {
+            ((CashOutListViewModel)DataContext).FirstPageCommand.Execute();
+        }
+
+        private void Pager_PreviousPage(object sender, RoutedEventArgs e)
+        {
+            ((CashOutListViewModel)DataContext).PreviousPageCommand.Execute();
+        }
+
+        private void Pager_NextPage(object sender, RoutedEventArgs e)
+        {
+            ((CashOutListViewModel)DataContext).NextPageCommand.Execute();
+        }
+
+        private void Pager_LastPage(object sender, RoutedEventArgs e)
+        {
+            ((CashOutListViewModel)DataContext).LastPageCommand.Execute();
+        }
+
+        private void Pager_SelectPageSize(object sender, RoutedEventArgs e)
+        {
+            ((CashOutListViewModel)DataContext).SelectPageSizeCommand.Execute();
         }
     }
 }
