@@ -58,16 +58,6 @@ namespace PAY.Client.Data
         public List<EnumItem> IsHasAmount { get { return EnumOf("IsHasAmount", 1); } }
 
         /// <summary>
-        /// 客户状态（t_account.status）
-        /// </summary>
-        public List<EnumItem> ClientStatus { get { return StatusOf("Default", 1, 0); } }
-
-        /// <summary>
-        /// 用户状态（t_user.status）
-        /// </summary>
-        public List<EnumItem> UserStatus { get { return StatusOf("Default", 1, 0); } }
-
-        /// <summary>
         /// 充值来源（t_recharge_apply.type、t_payment.type，充值记录为 4）
         /// </summary>
         public List<EnumItem> RechargeSource { get { return EnumOf("RechargeSource", 1, 4, 51, 52); } }
@@ -75,7 +65,7 @@ namespace PAY.Client.Data
         /// <summary>
         /// 网关支付状态（t_gateway_payment.status）
         /// </summary>
-        public List<EnumItem> GatewayPaymentStatus { get { return StatusOf("GatewayPayment", 0, 1, 2); } }
+        public List<EnumItem> GatewayPaymentStatus { get { return StatusOf("GatewayPayment", 0, 1); } }
 
         /// <summary>
         /// 商户类型（t_merchant.type）

@@ -337,5 +337,5 @@ static Dictionary<string, object?>? Row(SqliteConnection db, string sql, params 
 static class TransactionType
 {
     public const long TransferOut = 3;
-    public const long TransferIn = 4;
+    public const long TransferIn = 5;
 }
