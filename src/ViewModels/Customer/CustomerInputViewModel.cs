@@ -112,92 +112,51 @@ namespace PAY.Client.ViewModels.Customer
             try
             {
                 var id = Converter.Convert<int?>(this.Data["ID"]);
-                if (id == null || id <= 0)
+                var isAdd = id == null || id <= 0;
+                var obj = new
                 {
-                    var obj = new
-                    {
-                        Account = Converter.Convert<string>(this.Data["ACCOUNT"]),
-                        Password = Converter.Convert<string>(this.Data["PASSWORD"]),
-                        Name = Converter.Convert<string>(this.Data["NAME"]),
-                        Phone = Converter.Convert<string>(this.Data["PHONE"]),
-                        Email = Converter.Convert<string>(this.Data["EMAIL"]),
-                        ManagerName = Converter.Convert<string>(this.Data["MANAGER_NAME"]),
-                        Status = Converter.Convert<int?>(this.Data["STATUS"]),
-                        Memo = Converter.Convert<string>(this.Data["MEMO"]),
-                    };
-                    if (String.IsNullOrWhiteSpace(obj.Account))
-                    {
-                        MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.Account"));
-                        return;
-                    }
-                    if (String.IsNullOrEmpty(obj.Password))
-                    {
-                        MessageBox.Show(Language.Get("Lang.InputPassWord"));
-                        return;
-                    }
-                    if (String.IsNullOrWhiteSpace(obj.Name))
-                    {
-                        MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.Name"));
-                        return;
-                    }
-                    if (obj.Status == null)
-                    {
-                        MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.State"));
-                        return;
-                    }
-                    string postData = JsonConvert.SerializeObject(obj);
-                    var result = DataRequest.Post<int?>("/customer/add", postData, 60000, true);
-                    if (result.Status == "success")
-                    {
-                        MessageBox.Show(Language.Get("Lang.AddSuccess"));
-                        win.DialogResult = true;
-                    }
-                    else
-                    {
-                        MessageBox.Show(Language.Get("Lang.AddFailed") + " " + result.Message);
-                    }
+                    Id = id,
+                    AuthId = this.AuthId,
+                    Account = Converter.Convert<string>(this.Data["ACCOUNT"]),
+                    Password = Converter.Convert<string>(this.Data["PASSWORD"]),
+                    Name = Converter.Convert<string>(this.Data["NAME"]),
+                    Phone = Converter.Convert<string>(this.Data["PHONE"]),
+                    Email = Converter.Convert<string>(this.Data["EMAIL"]),
+                    ManagerName = Converter.Convert<string>(this.Data["MANAGER_NAME"]),
+                    Status = Converter.Convert<int?>(this.Data["STATUS"]),
+                    Memo = Converter.Convert<string>(this.Data["MEMO"]),
+                };
+                if (String.IsNullOrWhiteSpace(obj.Account))
+                {
+                    MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.Account"));
+                    return;
+                }
+                // 修改时带回已保存的密码，只有新增时必须输入
+                if (isAdd && String.IsNullOrEmpty(obj.Password))
+                {
+                    MessageBox.Show(Language.Get("Lang.InputPassWord"));
+                    return;
+                }
+                if (String.IsNullOrWhiteSpace(obj.Name))
+                {
+                    MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.Name"));
+                    return;
+                }
+                if (obj.Status == null)
+                {
+                    MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.State"));
+                    return;
+                }
+                string postData = JsonConvert.SerializeObject(obj);
+                var result = DataRequest.Post<int?>(isAdd ? "/customer/add" : "/customer/update", postData, 60000, true);
+                if (result.Status == "success")
+                {
+                    MessageBox.Show(Language.Get(isAdd ? "Lang.AddSuccess" : "Lang.UpdateSuccess"));
+                    win.DialogResult = true;
                 }
                 else
                 {
-                    var obj = new
-                    {
-                        Id = id,
-                        AuthId = this.AuthId,
-                        Account = Converter.Convert<string>(this.Data["ACCOUNT"]),
-                        Password = Converter.Convert<string>(this.Data["PASSWORD"]),
-                        Name = Converter.Convert<string>(this.Data["NAME"]),
-                        Phone = Converter.Convert<string>(this.Data["PHONE"]),
-                        Email = Converter.Convert<string>(this.Data["EMAIL"]),
-                        ManagerName = Converter.Convert<string>(this.Data["MANAGER_NAME"]),
-                        Status = Converter.Convert<int?>(this.Data["STATUS"]),
-                        Memo = Converter.Convert<string>(this.Data["MEMO"]),
-                    };
-                    if (String.IsNullOrWhiteSpace(obj.Account))
-                    {
-                        MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.Account"));
-                        return;
-                    }
-                    if (String.IsNullOrWhiteSpace(obj.Name))
-                    {
-                        MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.Name"));
-                        return;
-                    }
-                    if (obj.Status == null)
-                    {
-                        MessageBox.Show(Language.Get("Lang.Validate.Required", "Lang.State"));
-                        return;
-                    }
-                    string postData = JsonConvert.SerializeObject(obj);
-                    var result = DataRequest.Post<int?>("/customer/update", postData, 60000, true);
-                    if (result.Status == "success")
-                    {
-                        MessageBox.Show(Language.Get("Lang.UpdateSuccess"));
-                        win.DialogResult = true;
-                    }
-                    else
-                    {
-                        MessageBox.Show(Language.Get("Lang.UpdateFailed") + " " + result.Message);
-                    }
+                    MessageBox.Show(Language.Get(isAdd ? "Lang.AddFailed" : "Lang.UpdateFailed") + " " + result.Message);
                 }
             }
             catch (Exception ex)

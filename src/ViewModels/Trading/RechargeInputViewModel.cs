@@ -139,31 +139,16 @@ namespace PAY.Client.ViewModels.Trading
                     return;
                 }
                 string postData = JsonConvert.SerializeObject(obj);
-                if (id == null || id <= 0)
+                var isAdd = id == null || id <= 0;
+                var result = DataRequest.Post<int?>(isAdd ? "/recharge/add" : "/recharge/update", postData, 60000, true);
+                if (result.Status == "success")
                 {
-                    var result = DataRequest.Post<int?>("/recharge/add", postData, 60000, true);
-                    if (result.Status == "success")
-                    {
-                        MessageBox.Show(Language.Get("Lang.AddSuccess"));
-                        win.DialogResult = true;
-                    }
-                    else
-                    {
-                        MessageBox.Show(Language.Get("Lang.AddFailed") + " " + result.Message);
-                    }
+                    MessageBox.Show(Language.Get(isAdd ? "Lang.AddSuccess" : "Lang.UpdateSuccess"));
+                    win.DialogResult = true;
                 }
                 else
                 {
-                    var result = DataRequest.Post<int?>("/recharge/update", postData, 60000, true);
-                    if (result.Status == "success")
-                    {
-                        MessageBox.Show(Language.Get("Lang.UpdateSuccess"));
-                        win.DialogResult = true;
-                    }
-                    else
-                    {
-                        MessageBox.Show(Language.Get("Lang.UpdateFailed") + " " + result.Message);
-                    }
+                    MessageBox.Show(Language.Get(isAdd ? "Lang.AddFailed" : "Lang.UpdateFailed") + " " + result.Message);
                 }
             }
             catch (Exception ex)
