@@ -61,7 +61,7 @@ Post("/login", (body, user, db) => Row(db, @"select u.id as Id, u.account as Acc
     Str(body, "Account"), Hash(Str(body, "Password") ?? "")) ?? throw Fail("账号或密码错误"));
 
 foreach (var (path, table) in new[] { ("organization", "t_organization"), ("merchant", "t_merchant"), ("merchantApp", "t_merchant_app"), ("role", "t_role"),
-    ("customer", "t_account"), ("cashOut", "t_cash_out"), ("recharge", "t_receipt") })
+    ("customer", "t_account") })
 {
     Post($"/{path}/add", (body, user, db) => Insert(db, table, Fields(db, table, body), user));
     Post($"/{path}/update", (body, user, db) => Update(db, table, Fields(db, table, body), Prop(body, "id"), user));
@@ -69,6 +69,29 @@ foreach (var (path, table) in new[] { ("organization", "t_organization"), ("merc
     {
         Post($"/{path}/delete", (body, user, db) => Ids(body).Sum(id => Exec(db, $"delete from {table} where id = ?1", id)));
     }
+}
+// 充值记录记入其账户（线下充值），提现从其账户扣除；修改了账户或金额时冲回原流水，再记新流水
+foreach (var (path, table, type, sign) in new[] { ("recharge", "t_receipt", TransactionType.OfflineRecharge, 1m), ("cashOut", "t_cash_out", TransactionType.CashOut, -1m) })
+{
+    Post($"/{path}/add", (body, user, db) => InTransaction(db, () =>
+    {
+        var id = Insert(db, table, Fields(db, table, body), user);
+        LedgerOf(db, table, id, type, sign, user);
+        return id;
+    }));
+    Post($"/{path}/update", (body, user, db) => InTransaction(db, () =>
+    {
+        var id = Value(Prop(body, "id"));
+        var old = Row(db, $"select account_id, amount from {table} where id = ?1", id);
+        var count = Update(db, table, Fields(db, table, body), Prop(body, "id"), user);
+        var now = Row(db, $"select account_id, amount from {table} where id = ?1", id)!;
+        if (!Equals(old!["account_id"], now["account_id"]) || Decimal(old["amount"]) != Decimal(now["amount"]))
+        {
+            Ledger(db, old["account_id"], -sign * Decimal(old["amount"]), null, type, id, "冲正", user);
+            LedgerOf(db, table, id, type, sign, user);
+        }
+        return count;
+    }));
 }
 Post("/role/updateRolePermission", (body, user, db) => Update(db, "t_role", Fields(db, "t_role", body), Prop(body, "id"), user));
 
@@ -125,7 +148,7 @@ Post("/recharge/apply/pass", (body, user, db) => InTransaction(db, () =>
     var receipt = Insert(db, "t_receipt", new()
     {
         ["account_id"] = apply["account_id"], ["amount"] = amount, ["original_amount"] = apply["amount"], ["currency"] = apply["arrive_currency"] ?? "CNY",
-        ["doc_num"] = Value(Prop(body, "drawerBillNo")), ["description"] = apply["description"], ["image_id"] = apply["image_id"], ["receipt_date"] = rechargeDate,
+        ["doc_num"] = Value(Prop(body, "drawerBillNo")), ["description"] = apply["description"], ["image_id"] = apply["image_id"], ["receipt_date"] = rechargeDate, ["pay_way"] = 1L,
         ["collection_account"] = Str(body, "confirmationAccount") ?? apply["collection_account"], ["memo"] = memo, ["status"] = 1L
     }, user);
     Ledger(db, apply["account_id"], amount, null, apply["type"], apply["id"], memo, user);
@@ -203,7 +226,7 @@ static string Now() => DateTime.Now.ToString(OracleSql.DateFormat);
 
 static string Hash(string password) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(password))).ToLowerInvariant();
 
-static decimal Decimal(object value) => Convert.ToDecimal(value, CultureInfo.InvariantCulture);
+static decimal Decimal(object? value) => Convert.ToDecimal(value, CultureInfo.InvariantCulture);
 
 /// <summary>JSON 属性，名称不分大小写</summary>
 static JsonNode? Prop(JsonNode? body, string name) =>
@@ -264,7 +287,7 @@ static int Update(SqliteConnection db, string table, Dictionary<string, object?>
     return count > 0 ? count : throw Fail("记录不存在");
 }
 
-/// <summary>改余额并记一条流水（余额不足时失败），返回流水 id</summary>
+/// <summary>改余额并记一条流水（余额不足时失败），返回流水 id；流水金额记正数，方向由类型表示</summary>
 static long Ledger(SqliteConnection db, object? accountId, decimal amount, object? otherAccountId, object? type, object? reference, object? memo, string? user)
 {
     var before = Decimal(Scalar(db, "select coalesce(balance, 0) from t_account where id = ?1", accountId) ?? throw Fail("账户不存在"));
@@ -275,9 +298,17 @@ static long Ledger(SqliteConnection db, object? accountId, decimal amount, objec
     Exec(db, "update t_account set balance = ?2, modify_user = ?3, modify_date = ?4 where id = ?1", accountId, before + amount, user, Now());
     return Insert(db, "t_transaction_history", new()
     {
-        ["account_id"] = accountId, ["other_account_id"] = otherAccountId, ["amount"] = amount, ["before_amount"] = before, ["after_amount"] = before + amount,
+        ["account_id"] = accountId, ["other_account_id"] = otherAccountId, ["amount"] = Math.Abs(amount), ["before_amount"] = before, ["after_amount"] = before + amount,
         ["transaction_type"] = type, ["reference_no"] = reference, ["memo"] = memo
     }, user);
+}
+
+/// <summary>收款单或提现单按其账户与金额记流水（金额须大于 0），sign 1 入账、-1 出账</summary>
+static long LedgerOf(SqliteConnection db, string table, object id, long type, decimal sign, string? user)
+{
+    var record = Row(db, $"select account_id, amount, memo from {table} where id = ?1", id)!;
+    var amount = Decimal(record["amount"]);
+    return amount > 0 ? Ledger(db, record["account_id"], sign * amount, null, type, id, record["memo"], user) : throw Fail("金额必须大于0");
 }
 
 static T InTransaction<T>(SqliteConnection db, Func<T> action)
@@ -333,9 +364,11 @@ static List<Dictionary<string, object?>> Rows(SqliteConnection db, string sql, p
 
 static Dictionary<string, object?>? Row(SqliteConnection db, string sql, params object?[] args) => Rows(db, sql, args).FirstOrDefault();
 
-/// <summary>流水类型：充值流水取充值申请的类型，转账用这两个</summary>
+/// <summary>流水类型：充值申请的流水取申请的类型，其余用这几个</summary>
 static class TransactionType
 {
+    public const long CashOut = 2;
     public const long TransferOut = 3;
+    public const long OfflineRecharge = 4;
     public const long TransferIn = 5;
 }

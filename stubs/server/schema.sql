@@ -3,7 +3,7 @@
 -- Run once on an empty database file, followed by the seed rows at the end.
 
 create table t_role (
-    id integer primary key,
+    id integer primary key autoincrement,
     name varchar2(100),
     description varchar2(500),
     permission varchar2(4000),
@@ -12,7 +12,7 @@ create table t_role (
 );
 
 create table t_organization (
-    id integer primary key,
+    id integer primary key autoincrement,
     name varchar2(100),
     alias varchar2(100),
     type integer,
@@ -25,8 +25,8 @@ create table t_organization (
 );
 
 create table t_user (
-    id integer primary key,
-    account varchar2(100),
+    id integer primary key autoincrement,
+    account varchar2(100) unique,
     name varchar2(100),
     password varchar2(100),
     organization_id integer,
@@ -48,8 +48,8 @@ create table t_user (
 
 -- 客户账户（钱包）
 create table t_account (
-    id integer primary key,
-    account varchar2(100),
+    id integer primary key autoincrement,
+    account varchar2(100) unique,
     name varchar2(100),
     password varchar2(100),
     auth_id integer,
@@ -63,7 +63,7 @@ create table t_account (
 );
 
 create table t_merchant (
-    id integer primary key,
+    id integer primary key autoincrement,
     account_id integer,
     type integer,
     secret_key varchar2(200),
@@ -85,7 +85,7 @@ create table t_merchant_app (
 
 -- 充值申请：status 0 待审核，1 通过，2 驳回
 create table t_recharge_apply (
-    id integer primary key,
+    id integer primary key autoincrement,
     account_id integer,
     amount number(18,2),
     arrive_currency varchar2(10),
@@ -104,7 +104,7 @@ create table t_recharge_apply (
 
 -- 充值记录（收款单）
 create table t_receipt (
-    id integer primary key,
+    id integer primary key autoincrement,
     account_id integer,
     amount number(18,2),
     original_amount number(18,2),
@@ -124,7 +124,7 @@ create table t_receipt (
 
 -- 在线支付
 create table t_payment (
-    id integer primary key,
+    id integer primary key autoincrement,
     account_id integer,
     amount number(18,2),
     tno varchar2(100),
@@ -137,7 +137,7 @@ create table t_payment (
 );
 
 create table t_cash_out (
-    id integer primary key,
+    id integer primary key autoincrement,
     account_id integer,
     amount number(18,2),
     original_amount number(18,2),
@@ -157,7 +157,7 @@ create table t_cash_out (
 );
 
 create table t_gateway_payment (
-    id integer primary key,
+    id integer primary key autoincrement,
     app_id varchar2(100),
     pay_account varchar2(100),
     tno varchar2(100),
@@ -174,7 +174,7 @@ create table t_gateway_payment (
 
 -- 交易流水
 create table t_transaction_history (
-    id integer primary key,
+    id integer primary key autoincrement,
     account_id integer,
     other_account_id integer,
     amount number(18,2),
@@ -188,7 +188,7 @@ create table t_transaction_history (
 
 -- 收款银行账号（/recharge/apply/findAllBankAccount）
 create table t_bank_account (
-    id integer primary key,
+    id integer primary key autoincrement,
     currency varchar2(10),
     bank varchar2(200),
     account_name varchar2(200),
