@@ -432,7 +432,7 @@ namespace PAY.Client.ViewModels.Customer
                          ";
                 Dictionary<string, object> dicCount = DataRequest.QueryDictionary(sqlCount, lstWhere.ToArray());
                 TotalCount = Converter.Convert<int>(dicCount["TOTAL_COUNT"] == null ? "0" : dicCount["TOTAL_COUNT"]);
-                TotalPage = TotalCount / PageSize + 1;
+                TotalPage = Math.Max(1, (TotalCount + PageSize - 1) / PageSize);
                 if (CurrentPage > TotalPage)
                 {
 

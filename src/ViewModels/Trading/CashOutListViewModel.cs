@@ -773,10 +773,9 @@ namespace PAY.Client.ViewModels.Trading
                 // A null count is read as 0. The key is upper case because the column alias comes
                 // back upper-cased.
                 TotalCount = Converter.Convert<int>(countdict["TOTAL_COUNT"] == null ? "0" : countdict["TOTAL_COUNT"]);//总记录数
-                // Integer division plus one, so there is always at least one page. 45 rows at 20
-                // per page gives 2 + 1 = 3, and 0 rows gives 1. A PageSize of 0 throws here, and
-                // the outer catch shows the message.
-                TotalPage = TotalCount / PageSize + 1;//总页数
+                // Pages rounded up, so there is always at least one page. 45 rows at 20 per page
+                // gives 3, 40 rows gives 2, and 0 rows gives 1.
+                TotalPage = Math.Max(1, (TotalCount + PageSize - 1) / PageSize);//总页数
                 // The page number must be clamped before the page query is formatted, because
                 // CurrentPage is baked into that SQL.
                 if (CurrentPage > TotalPage)

@@ -570,10 +570,9 @@ namespace PAY.Client.ViewModels.Trading
                 Dictionary<string, dynamic> dict = DataRequest.QueryDictionary(sqlt, queryArgs.ToArray());
                 // A null count is read as 0 rather than failing the conversion.
                 TotalCount = Converter.Convert<int>(dict["TOTAL_COUNT"] == null ? "0" : dict["TOTAL_COUNT"]);
-                // PageSize must be set above zero before a query runs, or this division throws and
-                // shows as a message box. Example: 45 rows at 20 per page gives 45 / 20 + 1 = 3
-                // pages. With no rows it gives 1, so CurrentPage is never pulled below 1.
-                TotalPage = TotalCount / PageSize + 1;
+                // Pages rounded up. Example: 45 rows at 20 per page gives 3 pages, 40 gives 2.
+                // With no rows it gives 1, so CurrentPage is never pulled below 1.
+                TotalPage = Math.Max(1, (TotalCount + PageSize - 1) / PageSize);
                 // A narrower filter can leave the old page number past the end, so it is pulled
                 // back before the page query is built.
                 if (CurrentPage > TotalPage)

@@ -702,10 +702,10 @@
                  var dictionary = DataRequest.QueryDictionary(sql, parameters.ToArray());
                  // A null count is read as zero.
                  TotalCount = Converter.Convert<int>(dictionary["TOTAL_COUNT"] == null ? "0" : dictionary["TOTAL_COUNT"]);
-                 // Integer division plus one, so TotalPage is never below 1. For example, 45 rows
-                 // at 20 per page give 45 / 20 + 1 = 3 pages, and 0 rows give 1 page. The clamp on
-                 // the next line therefore never sets CurrentPage to 0.
-                 TotalPage = TotalCount / PageSize + 1;
+                 // Pages rounded up, never below 1. For example, 45 rows at 20 per page give 3
+                 // pages, 40 give 2, and 0 rows give 1 page. The clamp on the next line therefore
+                 // never sets CurrentPage to 0.
+                 TotalPage = Math.Max(1, (TotalCount + PageSize - 1) / PageSize);
                  // This must run before the page query is built, because PageSize and CurrentPage
                  // are formatted into its text. A page past the end, left over from an earlier
                  // filter, is pulled back to the last page.

@@ -56,7 +56,6 @@ namespace PAY.Client.ViewModels.Trading
 
         /// <summary>
         /// Add and export buttons stay collapsed unless the user holds the matching permission.
-        /// PageSize is not set here and must be given before the first query.
         /// </summary>
         public RechargeListViewModel()
         {
@@ -688,10 +687,8 @@ namespace PAY.Client.ViewModels.Trading
                 Dictionary<string, object> data = DataRequest.QueryDictionary(totalCountSql, parameter.ToArray());
                 // A null sum is read as zero rows.
                 TotalCount = Converter.Convert<int>(data["TOTAL_COUNT"] == null ? "0" : data["TOTAL_COUNT"]);
-                // Integer division plus one, so 45 rows at PageSize 20 give 3 pages. PageSize must
-                // be nonzero; zero throws DivideByZeroException, which the outer catch shows as a
-                // message.
-                TotalPage = TotalCount / PageSize + 1;
+                // Pages rounded up, at least one: 45 rows at PageSize 20 give 3 pages, 40 give 2.
+                TotalPage = Math.Max(1, (TotalCount + PageSize - 1) / PageSize);
                 // Clamps when a narrower filter shrinks the result, so the page query never asks
                 // past the last page.
                 if (this.CurrentPage > this.TotalPage)

@@ -649,9 +649,9 @@ namespace PAY.Client.ViewModels.Trading
                 // read here.
                 TotalCount = Converter.Convert<int>(dic["TOTAL_COUNT"] == null ? "0" : dic["TOTAL_COUNT"]);
 
-                // One more than the number of full pages: 45 rows at 20 per page gives 3, 40 rows
-                // also gives 3, and 0 rows gives 1. So TotalPage is never 0 after a count.
-                TotalPage = TotalCount / PageSize + 1;
+                // Pages rounded up: 45 rows at 20 per page gives 3, 40 rows gives 2, and 0 rows
+                // gives 1. So TotalPage is never 0 after a count.
+                TotalPage = Math.Max(1, (TotalCount + PageSize - 1) / PageSize);
                 // Keeps CurrentPage in range when new filters shrink the result.
                 if (CurrentPage > TotalPage)
                 {
@@ -827,7 +827,6 @@ namespace PAY.Client.ViewModels.Trading
                     gridColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.otherAccountName"), "OTHER_ACCOUNT_NAME"));
                     gridColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.ReferenceNo"), "REFERENCE_NO"));
                     gridColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.Memo"), "MEMO"));
-                    gridColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.Creator"), "CREATE_USER"));
                     gridColumns.Add(new ExcelGridTextColumn(Language.Get("Lang.Creator"), "CREATE_USER"));
                 }
 
