@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using PAY.Client.Utils;
 using PAY.Client.Models;
+using PAY.Client.Data;
 
 namespace PAY.Client.ViewModels.Customer
 {
@@ -151,6 +152,8 @@ namespace PAY.Client.ViewModels.Customer
                 var result = DataRequest.Post<int?>(isAdd ? "/customer/add" : "/customer/update", postData, 60000, true);
                 if (result.Status == "success")
                 {
+                    // 客户选择与账户下拉读客户缓存
+                    DataCache.LoadClient();
                     MessageBox.Show(Language.Get(isAdd ? "Lang.AddSuccess" : "Lang.UpdateSuccess"));
                     win.DialogResult = true;
                 }
