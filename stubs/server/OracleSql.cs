@@ -32,10 +32,15 @@ public static class OracleSql
 
     /// <summary>
     /// The Oracle functions the client's SQL calls (SQLite's own substr, upper and || already
-    /// behave as Oracle's, negative substr start included).
+    /// behave as Oracle's, negative substr start included), and Oracle's case-sensitive like.
     /// </summary>
     public static void Register(SqliteConnection db)
     {
+        using (var pragma = db.CreateCommand())
+        {
+            pragma.CommandText = "pragma case_sensitive_like = true";
+            pragma.ExecuteNonQuery();
+        }
         db.CreateFunction("decode", (object?[] a) =>
         {
             for (var i = 1; i + 1 < a.Length; i += 2)
