@@ -125,6 +125,11 @@ namespace PAY.Client.ViewModels.Sys
             this.SearchAction = new Action<string>(Search);
         }
 
+        /// <summary>
+        /// The newest query's worker; an older one that finishes later does not replace its rows.
+        /// </summary>
+        private BackgroundWorker _queryWorker;
+
         public void Search(string str)
         {
             string where = "";
@@ -135,7 +140,7 @@ namespace PAY.Client.ViewModels.Sys
             else
             {
                 string keyword = str.ToUpper().Replace("'", "''");
-                where = string.Format("where a.name like '%{0}%' or m.app_name like '%{1}%'   or m.app_key like '%{2}%'   or m.modify_user like '%{3}%'", keyword, keyword, keyword, keyword);
+                where = string.Format("where upper(a.name) like '%{0}%' or upper(m.app_name) like '%{1}%'   or upper(m.app_key) like '%{2}%'   or upper(m.modify_user) like '%{3}%'", keyword, keyword, keyword, keyword);
             }
             try
             {
@@ -180,9 +185,11 @@ namespace PAY.Client.ViewModels.Sys
                     };
                     bw.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
                         this.DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    _queryWorker = bw;
                     bw.RunWorkerAsync();
                 }
             }
@@ -236,9 +243,11 @@ namespace PAY.Client.ViewModels.Sys
                     };
                     bw.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
                         this.DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    _queryWorker = bw;
                     bw.RunWorkerAsync();
                 }
             }

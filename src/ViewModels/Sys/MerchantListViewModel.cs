@@ -108,6 +108,11 @@ namespace PAY.Client.ViewModels.Sys
             this.SearchAction = new Action<string>(this.Search);
         }
 
+        /// <summary>
+        /// The newest query's worker; an older one that finishes later does not replace its rows.
+        /// </summary>
+        private BackgroundWorker _queryWorker;
+
         public void Search(string str)
         {
             var where = "";
@@ -118,7 +123,7 @@ namespace PAY.Client.ViewModels.Sys
             else
             {
                 var escaped = str.ToUpper().Replace("'", "''");
-                where = string.Format("where a.name like '%{0}%' or m.secret_key like '%{1}%'   or m.modify_user like '%{2}%'", escaped, escaped, escaped);
+                where = string.Format("where upper(a.name) like '%{0}%' or upper(m.secret_key) like '%{1}%'   or upper(m.modify_user) like '%{2}%'", escaped, escaped, escaped);
             }
             try
             {
@@ -161,10 +166,12 @@ namespace PAY.Client.ViewModels.Sys
                     };
                     bg1.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
                     {
+                        if (sender != _queryWorker) return;
                         this.DataTable = (System.Data.DataTable)e.Result;
                         this.IsLoading = false;
                     };
 
+                    _queryWorker = bg1;
                     bg1.RunWorkerAsync();
                 }
             }
@@ -217,10 +224,12 @@ namespace PAY.Client.ViewModels.Sys
                     };
                     bg1.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
                     {
+                        if (sender != _queryWorker) return;
                         this.DataTable = (System.Data.DataTable)e.Result;
                         this.IsLoading = false;
                     };
 
+                    _queryWorker = bg1;
                     bg1.RunWorkerAsync();
                 }
             }

@@ -135,6 +135,11 @@ namespace PAY.Client.ViewModels.Sys
         }
 
         /// <summary>
+        /// The newest query's worker; an older one that finishes later does not replace its rows.
+        /// </summary>
+        private System.ComponentModel.BackgroundWorker _queryWorker;
+
+        /// <summary>
         /// 查询
         /// </summary>
         public void Search(string str)
@@ -148,7 +153,7 @@ namespace PAY.Client.ViewModels.Sys
             else
             {
                 string keyword = str.ToUpper().Replace("'", "''");
-                where = string.Format(@"where o.name like '%{0}%' or o.alias like '%{1}%'   or o.address like '%{2}%'   or o.contact like '%{3}%'", keyword, keyword, keyword, keyword);
+                where = string.Format(@"where upper(o.name) like '%{0}%' or upper(o.alias) like '%{1}%'   or upper(o.address) like '%{2}%'   or upper(o.contact) like '%{3}%'", keyword, keyword, keyword, keyword);
             }
             try
             {
@@ -185,9 +190,11 @@ namespace PAY.Client.ViewModels.Sys
                     };
                     bwAPI.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    _queryWorker = bwAPI;
                     bwAPI.RunWorkerAsync();
                 }
             }
@@ -236,9 +243,11 @@ namespace PAY.Client.ViewModels.Sys
                     };
                     bwAPI.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    _queryWorker = bwAPI;
                     bwAPI.RunWorkerAsync();
                 }
             }

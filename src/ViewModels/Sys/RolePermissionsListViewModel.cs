@@ -157,6 +157,11 @@ namespace PAY.Client.ViewModels.Sys
         }
 
         /// <summary>
+        /// The newest query's worker; an older one that finishes later does not replace its rows.
+        /// </summary>
+        private System.ComponentModel.BackgroundWorker _queryWorker;
+
+        /// <summary>
         /// 查询
         /// </summary>
         public void Search(string str)
@@ -170,7 +175,7 @@ namespace PAY.Client.ViewModels.Sys
             else
             {
                 string keyword = str.ToUpper().Replace("'", "''");
-                where = string.Format(@"where t.name like '%{0}%' or t.description like '%{1}%'   or t.modify_user like '%{2}%'", keyword, keyword, keyword);
+                where = string.Format(@"where upper(t.name) like '%{0}%' or upper(t.description) like '%{1}%'   or upper(t.modify_user) like '%{2}%'", keyword, keyword, keyword);
             }
             try
             {
@@ -205,9 +210,11 @@ namespace PAY.Client.ViewModels.Sys
                     };
                     bwAPI.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    _queryWorker = bwAPI;
                     bwAPI.RunWorkerAsync();
                 }
             }
@@ -253,9 +260,11 @@ namespace PAY.Client.ViewModels.Sys
                 };
                 bwAPI.RunWorkerCompleted += (sender, e) =>
                 {
+                    if (sender != _queryWorker) return;
                     DataTable = (DataTable)e.Result;
                     IsLoading = false;
                 };
+                _queryWorker = bwAPI;
                 bwAPI.RunWorkerAsync();
             }
             catch (Exception ex)
@@ -314,7 +323,7 @@ namespace PAY.Client.ViewModels.Sys
         private void SettingPerm()
         {
             Dictionary<string, string> selectedData = new Dictionary<string, string>();
-            for (int i = 0; i < DataTable.Rows.Count; i++)
+            for (int i = 0; DataTable != null && i < DataTable.Rows.Count; i++)
             {
                 if (bool.Parse(DataTable.Rows[i]["IsSelected"].ToString()))
                 {

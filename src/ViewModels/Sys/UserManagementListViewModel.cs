@@ -160,6 +160,11 @@ namespace PAY.Client.ViewModels.Sys
         #region 方法
         #region Action实现方法
         /// <summary>
+        /// The newest query's worker; an older one that finishes later does not replace its rows.
+        /// </summary>
+        private BackgroundWorker _queryWorker;
+
+        /// <summary>
         /// 查询
         /// </summary>
         /// <param name="str"></param>
@@ -173,7 +178,7 @@ namespace PAY.Client.ViewModels.Sys
             else
             {
                 string keyword = str.ToUpper().Replace("'", "''");
-                strWhere = string.Format(@"AND (S.NAME LIKE '%{0}%' OR S.ACCOUNT LIKE '%{1}%'  OR O.NAME LIKE '%{2}%'  OR R.NAME LIKE '%{3}%'  OR S.GENDER LIKE '%{4}%'  OR S.CREATE_USER LIKE '%{5}%'  OR S.EMAIL LIKE '%{6}%'  OR S.PHONE LIKE '%{7}%')", keyword, keyword, keyword, keyword, keyword, keyword, keyword, keyword);
+                strWhere = string.Format(@"AND (UPPER(S.NAME) LIKE '%{0}%' OR UPPER(S.ACCOUNT) LIKE '%{1}%'  OR UPPER(O.NAME) LIKE '%{2}%'  OR UPPER(R.NAME) LIKE '%{3}%'  OR UPPER(S.GENDER) LIKE '%{4}%'  OR UPPER(S.CREATE_USER) LIKE '%{5}%'  OR UPPER(S.EMAIL) LIKE '%{6}%'  OR UPPER(S.PHONE) LIKE '%{7}%')", keyword, keyword, keyword, keyword, keyword, keyword, keyword, keyword);
             }
 
             try
@@ -222,9 +227,11 @@ namespace PAY.Client.ViewModels.Sys
                     };
                     loading.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    _queryWorker = loading;
                     loading.RunWorkerAsync();
                 }
             }
@@ -284,9 +291,11 @@ namespace PAY.Client.ViewModels.Sys
                     };
                     loading.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    _queryWorker = loading;
                     loading.RunWorkerAsync();
                 }
             }

@@ -115,14 +115,13 @@ namespace PAY.Client.ViewModels.Sys
                     IsHiddenSaveCommand = VisibilityModel.VISIBLE;
                 }
 
-                string sql = @" SELECT S.ID, S.PASSWORD, S.NAME,S.ACCOUNT FROM T_USER S WHERE S.ID=?";
+                string sql = @" SELECT S.ID, S.NAME,S.ACCOUNT FROM T_USER S WHERE S.ID=?";
 
                 Data = DataRequest.QueryDictionary(sql, new object[] { Id }, true);
                 if (Data != null)
                 {
                     ClientId = Converter.Convert<int>(Data["ID"].ToString());
                     Account = Data["ACCOUNT"] == null ? "" : Data["ACCOUNT"].ToString();
-                    OldPass = Data["PASSWORD"] == null ? "" : Data["PASSWORD"].ToString();
                     Name = Data["NAME"] == null ? "" : Data["NAME"].ToString();
                 }
             }
@@ -146,7 +145,7 @@ namespace PAY.Client.ViewModels.Sys
                     return; //必填项
                 }
 
-                var model = new { ClientId = ClientId, OldPassword = OldPass, Password = PassWord };
+                var model = new { ClientId = ClientId, Password = PassWord };
                 string json = JsonConvert.SerializeObject(model);
                 Result<int?> result = DataRequest.Post<int?>("/user/updatePasswd", json, 60000, true);
                 if (result.Status == "success")
