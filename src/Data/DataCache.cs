@@ -247,7 +247,7 @@ namespace PAY.Client.Data
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
 
-            string eventName = Language.Get("Lang.Client");
+            string eventName = Language.Get("Lang.BankAccount");
 
             Info(new LoadingEvent(eventName, LoadingEvent.LoadingEventType.Start));
 
@@ -255,15 +255,16 @@ namespace PAY.Client.Data
             {
                 var result = DataRequest.Post<Dictionary<string, object>>("/recharge/apply/findAllBankAccount", "", 60000, true);
 
-                Info(new LoadingEvent(eventName, LoadingEvent.LoadingEventType.Success));
                 // Status must be exactly "success"; anything else caches an empty dictionary.
                 if (result.Status == "success")
                 {
+                    Info(new LoadingEvent(eventName, LoadingEvent.LoadingEventType.Success));
                     BankAccountDic = result.Data;
                     return BankAccountDic;
                 }
                 else
                 {
+                    Info(new LoadingEvent(eventName, LoadingEvent.LoadingEventType.Failed, result.Message));
                     BankAccountDic = new Dictionary<string, object>();
                     return BankAccountDic;
                 }

@@ -22,8 +22,8 @@ namespace PAY.Client.Utils
         }
 
         /// <summary>
-        /// For nullable targets, null or DBNull give null. For non-nullable value types, DBNull is
-        /// returned instead of null.
+        /// For nullable targets, null or DBNull give null. For non-nullable value types, they give
+        /// the type's default value (0, false...).
         /// </summary>
         public static object Convert(object value, Type type)
         {
@@ -72,7 +72,7 @@ namespace PAY.Client.Utils
             {
                 if (value == null || value == System.Convert.DBNull)
                 {
-                    return type.IsValueType ? System.Convert.DBNull : null;
+                    return type.IsValueType ? Activator.CreateInstance(type) : null;
                 }
                 else
                 {

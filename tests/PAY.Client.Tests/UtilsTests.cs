@@ -21,7 +21,7 @@ namespace PAY.Client.Tests
             Assert.True(Converter.Convert<bool?>("1"));
             Assert.False(Converter.Convert<bool>(0));
             Assert.Null(Converter.Convert<int?>(DBNull.Value));
-            Assert.Equal(DBNull.Value, Converter.Convert(DBNull.Value, typeof(int)));
+            Assert.Equal(0, Converter.Convert<int>(DBNull.Value));
             Assert.Null(Converter.Convert(DBNull.Value, typeof(string)));
             Assert.Equal(12, Converter.Convert<int?>("12"));
         }

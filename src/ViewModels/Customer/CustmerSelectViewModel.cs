@@ -47,6 +47,10 @@ namespace PAY.Client.ViewModels.Customer
         /// rather than edited in place.
         /// </summary>
         private DataTable _template;
+        /// <summary>
+        /// The newest load's worker.
+        /// </summary>
+        private System.ComponentModel.BackgroundWorker _loadWorker;
         public CustmerSelectViewModel()
         {
             this.LoadedCommand = new DelegateCommand(Loaded);
@@ -70,7 +74,8 @@ namespace PAY.Client.ViewModels.Customer
         }
         /// <summary>
         /// Runs on a background worker. IsLoading is set at the start of the work and cleared only
-        /// in RunWorkerCompleted, so it is cleared even after an exception.
+        /// in RunWorkerCompleted, so it is cleared even after an exception. Only the newest load
+        /// sets Data and clears IsLoading.
         /// </summary>
         public void Loaded()
         {
@@ -118,6 +123,7 @@ namespace PAY.Client.ViewModels.Customer
                     }
                     // Assigned whole after the loop, so the bound grid gets one change
                     // notification with the finished table.
+                    if (sender != _loadWorker) return;
                     this.Data = result;
                 }
                 catch (Exception ex)
@@ -128,17 +134,21 @@ namespace PAY.Client.ViewModels.Customer
             };
             worker.RunWorkerCompleted += (sender, e) =>
             {
+                if (sender != _loadWorker) return;
                 IsLoading = false;
             };
+            _loadWorker = worker;
             worker.RunWorkerAsync();
         }
 
         /// <summary>
         /// Fills the four Multiple* lists in step, so one index means one customer. Then it copies
-        /// index 0 into the single-value properties and closes with DialogResult true.
+        /// index 0 into the single-value properties and closes with DialogResult true. While the
+        /// list is not loaded it does nothing.
         /// </summary>
         public void OK(CustomerSelectWindow win)
         {
+            if (Data == null) { return; }
             win.MultipleClientId = new List<int?>();
             win.MultipleClientName = new List<string>();
             win.MultipleClientAccount = new List<string>();

@@ -371,6 +371,11 @@ namespace PAY.Client.ViewModels.Customer
             FirstPageAction();
         }
 
+        /// <summary>
+        /// The newest query's worker; an older one that finishes later does not replace its rows.
+        /// </summary>
+        private BackgroundWorker _queryWorker;
+
         public void Query()
         {
             try
@@ -457,7 +462,7 @@ namespace PAY.Client.ViewModels.Customer
                            t.memo,
                            t.name
                       from t_account t
-                     where 1=1 and t.status = 1 {whereClause} order by t.id desc)aa where rownum<=({PageSize}*{CurrentPage})) where rn >{PageSize}*({CurrentPage}-1)";
+                     where 1=1 {whereClause} order by t.id desc)aa where rownum<=({PageSize}*{CurrentPage})) where rn >{PageSize}*({CurrentPage}-1)";
                 if (!string.IsNullOrEmpty(sql))
                 {
                     BackgroundWorker bw = new BackgroundWorker();
@@ -477,10 +482,12 @@ namespace PAY.Client.ViewModels.Customer
                     };
                     bw.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
 
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    _queryWorker = bw;
                     bw.RunWorkerAsync();
                 }
             }
