@@ -475,10 +475,11 @@ namespace PAY.Client.ViewModels.Trading
                 fileDialog.Filter = "(*.jpg,*.png,*.jpeg,*.gif)|*.jpg;*.png;*.jpeg;*.gif";
                 if (fileDialog.ShowDialog() == true)
                 {
-                    fs = new FileStream(fileDialog.FileName, FileMode.Open);
+                    fs = new FileStream(fileDialog.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     long byteLength = fs.Length;
                     byte[] bs = new byte[byteLength];
                     fs.Read(bs, 0, bs.Length);
+                    fs.Position = 0;
                     Image image = System.Drawing.Image.FromStream(fs);
                     ImageWidth = image.Width.ToString();
                     ImageHeight = image.Height.ToString();
@@ -514,6 +515,10 @@ namespace PAY.Client.ViewModels.Trading
             catch (Exception e)
             {
                 MessageBox.Show(e.Message);
+            }
+            finally
+            {
+                if (fs != null) fs.Close();
             }
         }
 
@@ -686,22 +691,19 @@ namespace PAY.Client.ViewModels.Trading
         private void ImageDragEnter(ExCommandParameter p)
         {
             var s = "";
-            BackgroundWorker worker = new BackgroundWorker();
-            worker.DoWork += (ss, ee) =>
+            // The drag data and effect are read while the event is being handled, on its thread.
+            try
             {
-                try
-                {
-                    DragEventArgs de = p.EventArgs as DragEventArgs;
-                    de.Effects = DragDropEffects.Copy;
-                    string[] strPaths = (string[])de.Data.GetData(DataFormats.FileDrop, true);
-                    if (strPaths == null || strPaths.Length == 0) return;
-                    s = strPaths[0];
-                }
-                catch (Exception e)
-                {
-                    MessageBox.Show(e.Message);
-                }
-            };
+                DragEventArgs de = p.EventArgs as DragEventArgs;
+                de.Effects = DragDropEffects.Copy;
+                string[] strPaths = (string[])de.Data.GetData(DataFormats.FileDrop, true);
+                if (strPaths != null && strPaths.Length > 0) s = strPaths[0];
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show(e.Message);
+            }
+            BackgroundWorker worker = new BackgroundWorker();
             worker.RunWorkerCompleted += (sss, sse) =>
             {
                 try
@@ -728,6 +730,7 @@ namespace PAY.Client.ViewModels.Trading
                             ImageName = Path.GetFileName(s);
                             ImageData = Convert.ToBase64String(bs);
 
+                            fs.Position = 0;
                             Image image = System.Drawing.Image.FromStream(fs);
                             ImageWidth = image.Width.ToString();
                             ImageHeight = image.Height.ToString();
@@ -804,6 +807,7 @@ namespace PAY.Client.ViewModels.Trading
                         ImageName = Path.GetFileName(s);
                         ImageData = Convert.ToBase64String(bs);
 
+                        fs.Position = 0;
                         Image image = System.Drawing.Image.FromStream(fs);
                         ImageWidth = image.Width.ToString();
                         ImageHeight = image.Height.ToString();
@@ -841,6 +845,7 @@ namespace PAY.Client.ViewModels.Trading
                         ImageType = "image/jpeg";
                         img.Save(ImageName);
                         Image = ImageName;
+                        ImageName = Path.GetFileName(ImageName);
                         Dictionary<string, object> dic = checkImageMd5(bs);
 
                         if (dic != null)

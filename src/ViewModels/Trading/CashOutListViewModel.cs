@@ -688,6 +688,11 @@ namespace PAY.Client.ViewModels.Trading
         }
 
         /// <summary>
+        /// The newest query's worker; an older one that finishes later does not replace its rows.
+        /// </summary>
+        private BackgroundWorker _queryWorker;
+
+        /// <summary>
         /// Represents the method to query.
         /// </summary>
         private void Query()
@@ -843,9 +848,11 @@ namespace PAY.Client.ViewModels.Trading
                     };
                     worker.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    _queryWorker = worker;
                     worker.RunWorkerAsync();
                 }
             }

@@ -513,6 +513,11 @@ namespace PAY.Client.ViewModels.Trading
             }
         }
 
+        /// <summary>
+        /// The newest query's worker; an older one that finishes later does not replace its rows.
+        /// </summary>
+        private BackgroundWorker _queryWorker;
+
         private void Query()
         {
             try
@@ -636,9 +641,11 @@ namespace PAY.Client.ViewModels.Trading
                     // loaded table is bound from the UI thread.
                     bw.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
+                    _queryWorker = bw;
                     bw.RunWorkerAsync();
                 }
             }

@@ -519,7 +519,7 @@ namespace PAY.Client.ViewModels.Trading
                 foreach (DataRow row in DataTable.Rows)
                 {
                     var collection_account = Converter.Convert<string>(row["COLLECTION_ACCOUNT"]);
-                    if (!string.IsNullOrEmpty(collection_account))
+                    if (!string.IsNullOrEmpty(collection_account) && this.BankNameList != null)
                     {
                         var result = "";
                         foreach (Bank bankData in this.BankNameList)
@@ -569,11 +569,13 @@ namespace PAY.Client.ViewModels.Trading
                             if (!File.Exists(localPath))
                             {
                                 //web下载文件
-                                var wc = new WebClient();
-                                // The server URL comes from the server.file.url app setting, with
-                                // the image id appended as the last path segment.
-                                string s = FileServerURL + "/" + ImageId;
-                                wc.DownloadFile(s, localPath);
+                                using (var wc = new WebClient())
+                                {
+                                    // The server URL comes from the server.file.url app setting,
+                                    // with the image id appended as the last path segment.
+                                    string s = FileServerURL + "/" + ImageId;
+                                    wc.DownloadFile(s, localPath);
+                                }
                             }
 
                             if (!File.Exists(localPath))

@@ -615,6 +615,11 @@
          #region 获取数据
  
          /// <summary>
+         /// The newest query's worker; an older one that finishes later does not replace its rows.
+         /// </summary>
+         private BackgroundWorker _queryWorker;
+
+         /// <summary>
          /// 查询充值记录列表
          /// </summary>
          private void Query()
@@ -767,9 +772,11 @@
                      // back on that thread, where the grid's table is replaced.
                      backgroundWorker.RunWorkerCompleted += (sender, e) =>
                      {
+                         if (sender != _queryWorker) return;
                          DataTable = (DataTable)e.Result;
                          IsLoading = false;
                      };
+                     _queryWorker = backgroundWorker;
                      backgroundWorker.RunWorkerAsync();
                  }
  

@@ -408,6 +408,11 @@ namespace PAY.Client.ViewModels.Trading
 
         #endregion
 
+        /// <summary>
+        /// The newest query's worker; an older one that finishes later does not replace its rows.
+        /// </summary>
+        private BackgroundWorker _queryWorker;
+
         private void Query()
         {
             try
@@ -542,10 +547,10 @@ namespace PAY.Client.ViewModels.Trading
                     parameter.Add(OperationDateEnd);
                     where1 += " and trunc(p.reqtime) <= to_date(?,'yyyy-MM-dd   HH24:MI:SS')";
                 }
-                // Payment rows are always reported with pay_way 2, so any chosen method narrows
-                // this branch to p.id = 0. No value is added, which keeps the parameter order
-                // intact.
-                if (ReceiptWay != null)
+                // Payment rows are always reported with pay_way 2, so any other chosen method
+                // narrows this branch to p.id = 0. No value is added, which keeps the parameter
+                // order intact.
+                if (ReceiptWay != null && 2 != (int)ReceiptWay)
                 {
                     where1 += " and p.id= 0 ";
                 }
@@ -729,9 +734,11 @@ namespace PAY.Client.ViewModels.Trading
                     // and the loading state ends.
                     worker.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
                         DataTable = (System.Data.DataTable)e.Result;                        
                         IsLoading = false;
                     };
+                    _queryWorker = worker;
                     worker.RunWorkerAsync();
                 }
             }

@@ -536,6 +536,11 @@ namespace PAY.Client.ViewModels.Trading
         }
 
         /// <summary>
+        /// The newest query's worker; an older one that finishes later does not replace its rows.
+        /// </summary>
+        private BackgroundWorker _queryWorker;
+
+        /// <summary>
         /// 根据条件搜索
         /// </summary>
         private void Query()
@@ -712,11 +717,13 @@ namespace PAY.Client.ViewModels.Trading
                     // one running the command. The result is bound and loading ends there.
                     backgroundWorker.RunWorkerCompleted += (sender, e) =>
                     {
+                        if (sender != _queryWorker) return;
 
                         DataTable = (DataTable)e.Result;
                         IsLoading = false;
                     };
 
+                    _queryWorker = backgroundWorker;
                     backgroundWorker.RunWorkerAsync();
                 }
 

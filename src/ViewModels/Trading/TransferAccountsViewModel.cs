@@ -162,8 +162,9 @@ namespace PAY.Client.ViewModels.Trading
                 }
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                MessageBox.Show(e.Message);
             }
         }
     }
