@@ -641,7 +641,7 @@
                  if (!String.IsNullOrWhiteSpace(CreateName))
                  {
                      parameters.Add(CreateName);
-                     condition += " and upper(t1.create_user) like upper('%' || ? ||'%') ";
+                     condition += " and upper(t.create_user) like upper('%' || ? ||'%') ";
                  }
                  if (CreateTimeBegin.HasValue)
                  {
@@ -737,6 +737,7 @@
                            t.verify_date,
                            t.recharge_date,
                            t.status,
+                           t.type,
                            t.memo,
                             decode(substr(t1.account,-5),'ssend', '海外仓发货费专项钱包', 'orage','仓储费专项钱包','zzeub','专款专用钱包','nsure','保险费专项钱包','_1103','1103专项钱包','erate','操作费钱包','主钱包') as AccountType,
                            t.image_id
