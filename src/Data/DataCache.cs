@@ -213,7 +213,8 @@ namespace PAY.Client.Data
                          t.memo,
                          t.balance,
                          t.manager_name,
-                         t.email
+                         t.email,
+                         t.phone
                          FROM T_ACCOUNT t 
                          
                          ORDER BY t.ID DESC

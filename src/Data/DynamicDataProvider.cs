@@ -170,6 +170,7 @@ namespace PAY.Client.Data
                         Name = Converter.Convert<string>(dt.Rows[i]["NAME"]),
                         AccountType = Converter.Convert<string>(dt.Rows[i]["ACCOUNTTYPE"]),
                         Email = Converter.Convert<string>(dt.Rows[i]["EMAIL"]),
+                        MobilePhone = Converter.Convert<string>(dt.Rows[i]["PHONE"]),
                         Memo = Converter.Convert<string>(dt.Rows[i]["MEMO"]),
                         Balance = Converter.Convert<Nullable<decimal>>(dt.Rows[i]["BALANCE"]),
                         ManagerName = Converter.Convert<string>(dt.Rows[i]["MANAGER_NAME"])

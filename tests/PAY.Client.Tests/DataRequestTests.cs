@@ -68,6 +68,13 @@ namespace PAY.Client.Tests
         }
 
         [Fact]
+        public void DynamicDataProvider_gives_each_customer_the_phone_that_the_customer_picker_searches()
+        {
+            DataRequest.Post<long?>("/customer/add", "{\"Account\":\"phone-a\",\"Name\":\"有电话的客户\",\"Phone\":\"13800001111\",\"Status\":1}");
+            Assert.Equal("13800001111", new DynamicDataProvider().Client.Single(c => c.Account == "phone-a").MobilePhone);
+        }
+
+        [Fact]
         public void LoadBankAccount_groups_the_accounts_by_currency()
         {
             var cny = ((JArray)DataCache.LoadBankAccount()["CNY"]).ToObject<List<Dictionary<string, object>>>();

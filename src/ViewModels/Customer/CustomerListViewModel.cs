@@ -419,7 +419,7 @@ namespace PAY.Client.ViewModels.Customer
                 }
                 if (IsHasAmount == 1)
                 {
-                    whereClause += "and t.balance>0";
+                    whereClause += " and t.balance>0";
                 }
                 if (Status != null)
                 {
