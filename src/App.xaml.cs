@@ -42,7 +42,7 @@ namespace PAY.Client
         {
             //删除过期文件
             var backgroundWorker = new System.ComponentModel.BackgroundWorker();
-            backgroundWorker.DoWork += (ee, se) =>
+            backgroundWorker.DoWork += (s, args) =>
             {
                 string path = AppDomain.CurrentDomain.BaseDirectory + "cache\\";
                 DirectoryInfo folder = new DirectoryInfo(path);
@@ -118,16 +118,16 @@ namespace PAY.Client
             // Any failure here is ignored, and startup carries on.
             try
             {
-                var _processName = "PAY.Client";
+                var processName = "PAY.Client";
                 // Matching is by process name, so the count includes this process, and a copy
                 // started under another executable name is not counted.
-                var clientProcesses = System.Diagnostics.Process.GetProcessesByName(_processName);
+                var clientProcesses = System.Diagnostics.Process.GetProcessesByName(processName);
                 if (clientProcesses.Length > 1)
                 {
-                    var cSysProcessID = System.Diagnostics.Process.GetCurrentProcess().Id;
+                    var currentProcessId = System.Diagnostics.Process.GetCurrentProcess().Id;
                     foreach (var item in clientProcesses)
                     {
-                        if (item.Id != cSysProcessID)
+                        if (item.Id != currentProcessId)
                         {
                             var hWnd = item.MainWindowHandle;
                             App.SwitchToThisWindow(hWnd, true);

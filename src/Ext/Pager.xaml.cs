@@ -33,13 +33,13 @@ namespace PAY.Client.Ext
         /// only when a value changes, so the empty default leaves the Runs untouched until a host
         /// sets a value.
         /// </summary>
-        public static readonly DependencyProperty CurrentPageProperty = DependencyProperty.Register("CurrentPage", typeof(string), typeof(Pager), new PropertyMetadata((string)string.Empty, new PropertyChangedCallback(OnCurrentPageChanged)));
+        public static readonly DependencyProperty CurrentPageProperty = DependencyProperty.Register("CurrentPage", typeof(string), typeof(Pager), new PropertyMetadata(string.Empty, new PropertyChangedCallback(OnCurrentPageChanged)));
 
-        public static readonly DependencyProperty TotalPageProperty = DependencyProperty.Register("TotalPage", typeof(string), typeof(Pager), new PropertyMetadata((string)string.Empty, new PropertyChangedCallback(OnTotalPageChanged)));
+        public static readonly DependencyProperty TotalPageProperty = DependencyProperty.Register("TotalPage", typeof(string), typeof(Pager), new PropertyMetadata(string.Empty, new PropertyChangedCallback(OnTotalPageChanged)));
 
-        public static readonly DependencyProperty PageSizeProperty = DependencyProperty.Register("PageSize", typeof(string), typeof(Pager), new PropertyMetadata((string)string.Empty, new PropertyChangedCallback(OnPageSizeChanged)));
+        public static readonly DependencyProperty PageSizeProperty = DependencyProperty.Register("PageSize", typeof(string), typeof(Pager), new PropertyMetadata(string.Empty, new PropertyChangedCallback(OnPageSizeChanged)));
 
-        public static readonly DependencyProperty TotalCountProperty = DependencyProperty.Register("TotalCount", typeof(string), typeof(Pager), new PropertyMetadata((string)string.Empty, new PropertyChangedCallback(OnTotalCountChanged)));
+        public static readonly DependencyProperty TotalCountProperty = DependencyProperty.Register("TotalCount", typeof(string), typeof(Pager), new PropertyMetadata(string.Empty, new PropertyChangedCallback(OnTotalCountChanged)));
 
         public string CurrentPage
         {

@@ -1,6 +1,5 @@
 using Export;
 using Microsoft.Win32;
-using PAY.Client.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -76,7 +75,7 @@ namespace PAY.Client.Utils
                 // The success message appears only when a non-empty path was chosen.
                 if (!string.IsNullOrWhiteSpace(dlg.FileName))
                 {
-                    excelGrid.ToExcel(dlg.FileName, (Action<decimal>)null);
+                    excelGrid.ToExcel(dlg.FileName, null);
                     MessageBox.Show(Language.Get("Lang.ExportSuccess"));
                 }
             }
