@@ -174,9 +174,7 @@ namespace PAY.Client.ViewModels.Sys
                             this.DataTable = null;
                             this.IsLoading = true;
 
-                            DataTable dt = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
-
-                            e.Result = dt;
+                            e.Result = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
                         }
                         catch (Exception err)
                         {
@@ -232,9 +230,7 @@ namespace PAY.Client.ViewModels.Sys
                             this.DataTable = null;
                             this.IsLoading = true;
 
-                            DataTable dt = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
-
-                            e.Result = dt;
+                            e.Result = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
                         }
                         catch (Exception err)
                         {

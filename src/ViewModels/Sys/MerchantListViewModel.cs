@@ -149,30 +149,29 @@ namespace PAY.Client.ViewModels.Sys
 
                 if (!string.IsNullOrEmpty(sql))
                 {
-                    BackgroundWorker bg1 = new BackgroundWorker();
-                    bg1.DoWork += delegate(object sender, DoWorkEventArgs e)
+                    BackgroundWorker bw = new BackgroundWorker();
+                    bw.DoWork += delegate(object sender, DoWorkEventArgs e)
                     {
                         try
                         {
                             this.DataTable = null;
                             this.IsLoading = true;
-                            var dt = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
-                            e.Result = dt;
+                            e.Result = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
                         }
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.Message);
                         }
                     };
-                    bg1.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
+                    bw.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
                     {
                         if (sender != _queryWorker) return;
                         this.DataTable = (System.Data.DataTable)e.Result;
                         this.IsLoading = false;
                     };
 
-                    _queryWorker = bg1;
-                    bg1.RunWorkerAsync();
+                    _queryWorker = bw;
+                    bw.RunWorkerAsync();
                 }
             }
             catch (Exception ex)
@@ -207,30 +206,29 @@ namespace PAY.Client.ViewModels.Sys
 
                 if (!string.IsNullOrEmpty(sql))
                 {
-                    BackgroundWorker bg1 = new BackgroundWorker();
-                    bg1.DoWork += delegate(object sender, DoWorkEventArgs e)
+                    BackgroundWorker bw = new BackgroundWorker();
+                    bw.DoWork += delegate(object sender, DoWorkEventArgs e)
                     {
                         try
                         {
                             this.DataTable = null;
                             this.IsLoading = true;
-                            var dt = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
-                            e.Result = dt;
+                            e.Result = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
                         }
                         catch (Exception ex)
                         {
                             MessageBox.Show(ex.Message);
                         }
                     };
-                    bg1.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
+                    bw.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs e)
                     {
                         if (sender != _queryWorker) return;
                         this.DataTable = (System.Data.DataTable)e.Result;
                         this.IsLoading = false;
                     };
 
-                    _queryWorker = bg1;
-                    bg1.RunWorkerAsync();
+                    _queryWorker = bw;
+                    bw.RunWorkerAsync();
                 }
             }
             catch (Exception ex)

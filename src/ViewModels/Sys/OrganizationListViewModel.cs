@@ -180,8 +180,7 @@ namespace PAY.Client.ViewModels.Sys
                         {
                             DataTable = null;
                             IsLoading = true;
-                            DataTable dataTable = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
-                            e.Result = dataTable;
+                            e.Result = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
                         }
                         catch (Exception ex)
                         {
@@ -233,8 +232,7 @@ namespace PAY.Client.ViewModels.Sys
                         {
                             DataTable = null;
                             IsLoading = true;
-                            DataTable dataTable = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
-                            e.Result = dataTable;
+                            e.Result = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
                         }
                         catch (Exception ex)
                         {
@@ -283,12 +281,12 @@ namespace PAY.Client.ViewModels.Sys
         /// </summary>
         public void Update()
         {
-            int? Id = null;
+            int? id = null;
             if (Row != null)
             {
-                Id = Converter.Convert<int?>(Row["ID"]);
+                id = Converter.Convert<int?>(Row["ID"]);
                 OrganizationAddWindow win = new OrganizationAddWindow();
-                (win.DataContext as OrganizationAddViewModel).Id = Id;
+                (win.DataContext as OrganizationAddViewModel).Id = id;
                 var result = win.ShowDialog();
                 if (result == true)
                 {

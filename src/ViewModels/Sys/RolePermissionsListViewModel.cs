@@ -200,8 +200,7 @@ namespace PAY.Client.ViewModels.Sys
                         {
                             DataTable = null;
                             IsLoading = true;
-                            DataTable dataTable = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
-                            e.Result = dataTable;
+                            e.Result = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
                         }
                         catch (Exception ex)
                         {
@@ -250,8 +249,7 @@ namespace PAY.Client.ViewModels.Sys
                     {
                         DataTable = null;
                         IsLoading = true;
-                        DataTable dataTable = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
-                        e.Result = dataTable;
+                        e.Result = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
                     }
                     catch (Exception ex)
                     {
@@ -299,12 +297,12 @@ namespace PAY.Client.ViewModels.Sys
         /// </summary>
         private void Update()
         {
-            int? Id = null;
+            int? id = null;
             if (Row != null)
             {
-                Id = Converter.Convert<int?>(Row["ID"]);
+                id = Converter.Convert<int?>(Row["ID"]);
                 RolePermissionsAddWindow win = new RolePermissionsAddWindow();
-                (win.DataContext as RolePermissionsAddViewModel).Id = Id;
+                (win.DataContext as RolePermissionsAddViewModel).Id = id;
                 var result = win.ShowDialog();
                 if (result == true)
                 {
@@ -338,9 +336,9 @@ namespace PAY.Client.ViewModels.Sys
             {
                 foreach (var item in selectedData)
                 {
-                    long? Id = Converter.Convert<long?>(item.Value);
+                    long? id = Converter.Convert<long?>(item.Value);
                     PermissionsSettingWindow win = new PermissionsSettingWindow();
-                    (win.DataContext as SettingPermissionsViewModel).Id = Id;
+                    (win.DataContext as SettingPermissionsViewModel).Id = id;
                     var result = win.ShowDialog();
                     if (result == true)
                     {

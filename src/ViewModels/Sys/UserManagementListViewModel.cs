@@ -217,8 +217,7 @@ namespace PAY.Client.ViewModels.Sys
                         {
                             DataTable = null;
                             IsLoading = true;
-                            DataTable dataTable = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
-                            e.Result = dataTable;
+                            e.Result = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse);
                         }
                         catch (System.Exception ex)
                         {
@@ -281,8 +280,7 @@ namespace PAY.Client.ViewModels.Sys
                         {
                             DataTable = null;
                             IsLoading = true;
-                            DataTable dataTable = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, true);
-                            e.Result = dataTable;
+                            e.Result = DataRequest.Query(sql, DataColumnUtils.IsSelectedDefaultFalse, true);
                         }
                         catch (System.Exception ex)
                         {
