@@ -472,8 +472,7 @@ namespace PAY.Client.ViewModels.Customer
                         {
                             DataTable = null;
                             IsLoading = true;
-                            DataTable temp = DataRequest.Query(sql, lstWhere.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
-                            e.Result = temp;
+                            e.Result = DataRequest.Query(sql, lstWhere.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                         }
                         catch (Exception ex)
                         {

@@ -412,10 +412,9 @@ namespace PAY.Client.ViewModels.Trading
                     .Where(i => bool.Parse(i["IsSelected"].ToString()))
                     .ToList();
 
-                DataTable data = new DataTable();
                 // Clone copies only the schema. Values are copied through ItemArray because a
                 // DataRow can belong to only one table.
-                data = DataTable.Clone();
+                DataTable data = DataTable.Clone();
                 foreach (DataRow r in selectedRows)
                 {
                     data.Rows.Add(r.ItemArray);
@@ -478,8 +477,7 @@ namespace PAY.Client.ViewModels.Trading
                     .Where(i => bool.Parse(i["IsSelected"].ToString()))
                     .ToList();
 
-                DataTable data = new DataTable();
-                data = DataTable.Clone();
+                DataTable data = DataTable.Clone();
                 foreach (DataRow r in selectedRows)
                 {
                     data.Rows.Add(r.ItemArray);
@@ -523,14 +521,14 @@ namespace PAY.Client.ViewModels.Trading
             try
             {
                 // Values must be added in the same order as the ? placeholders appended to
-                // columns. The same columns text and the same argument array are used for both the
+                // where. The same where text and the same argument array are used for both the
                 // count query and the page query.
                 List<dynamic> queryArgs = new List<dynamic>();
-                string columns = "";
+                string where = "";
                 if (!String.IsNullOrWhiteSpace(AccountName))
                 {
                     // This clause has two placeholders, so AccountName is added twice.
-                    columns += " and ( upper(t2.name) like upper('%' || ? ||'%') or  upper(t2.account) like upper('%' || ? ||'%'))";
+                    where += " and ( upper(t2.name) like upper('%' || ? ||'%') or  upper(t2.account) like upper('%' || ? ||'%'))";
                     queryArgs.Add(AccountName);
                     queryArgs.Add(AccountName);
                 }
@@ -538,24 +536,24 @@ namespace PAY.Client.ViewModels.Trading
                 {
                     // trunc drops the time of day from create_date, so the begin and end bounds
                     // compare whole days and both are inclusive.
-                    columns += " and trunc(p.create_date) >= to_date(?,'yyyy-MM-dd  HH24:MI:SS')";
+                    where += " and trunc(p.create_date) >= to_date(?,'yyyy-MM-dd  HH24:MI:SS')";
                     queryArgs.Add(this.CreateTimeBegin);
                 }
 
                 if (this.CreateTimeEnd.HasValue)
                 {
-                    columns += " and trunc(p.create_date) <= to_date(?,'yyyy-MM-dd  HH24:MI:SS')";
+                    where += " and trunc(p.create_date) <= to_date(?,'yyyy-MM-dd  HH24:MI:SS')";
                     queryArgs.Add(this.CreateTimeEnd);
                 }
 
                 if (!string.IsNullOrWhiteSpace(Tno))
                 {
-                    columns += " and upper(p.tno) like upper('%' || ? ||'%') ";
+                    where += " and upper(p.tno) like upper('%' || ? ||'%') ";
                     queryArgs.Add(this.Tno);
                 }
                 if (Status.HasValue)
                 {
-                    columns += " and p.status = ? ";
+                    where += " and p.status = ? ";
                     queryArgs.Add(this.Status);
                 }     
                 // Users with this permission see only rows whose account manager is the logged-in
@@ -565,14 +563,14 @@ namespace PAY.Client.ViewModels.Trading
                 {
                     LoginSettingModel user = SerializeUtils.Get<LoginSettingModel>();
                     queryArgs.Add(user.Name);
-                    columns += " and ( t2.manager_name = ? )";
+                    where += " and ( t2.manager_name = ? )";
                 }
-                string sqlt = $@"select count(*) as total_Count from t_gateway_payment p
+                string sqlCount = $@"select count(*) as total_Count from t_gateway_payment p
                                     left join t_account t2
                                                   on p.pay_account = t2.account
-                                     where 1=1  {columns} ";
+                                     where 1=1  {where} ";
 
-                Dictionary<string, dynamic> dict = DataRequest.QueryDictionary(sqlt, queryArgs.ToArray());
+                Dictionary<string, dynamic> dict = DataRequest.QueryDictionary(sqlCount, queryArgs.ToArray());
                 // A null count is read as 0 rather than failing the conversion.
                 TotalCount = Converter.Convert<int>(dict["TOTAL_COUNT"] == null ? "0" : dict["TOTAL_COUNT"]);
                 // Pages rounded up. Example: 45 rows at 20 per page gives 3 pages, 40 gives 2.
@@ -612,7 +610,7 @@ namespace PAY.Client.ViewModels.Trading
                                     from t_gateway_payment p
                                     left join t_account t2
                                                   on p.pay_account = t2.account
-                                     where 1=1  {columns}
+                                     where 1=1  {where}
                                     order by p.id  desc
                               )aa where rownum<=({PageSize}*{CurrentPage}) ) where rn >{PageSize}*({CurrentPage}-1) ";
 
@@ -629,8 +627,7 @@ namespace PAY.Client.ViewModels.Trading
                         {
                             DataTable = null;
                             IsLoading = true;
-                            var dt = DataRequest.Query(sql, queryArgs.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
-                            e.Result = dt;
+                            e.Result = DataRequest.Query(sql, queryArgs.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                         }
                         catch (Exception ex)
                         {

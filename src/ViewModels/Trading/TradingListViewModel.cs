@@ -430,16 +430,15 @@ namespace PAY.Client.ViewModels.Trading
 
                 // bool.Parse reads the text of IsSelected. An empty cell makes it throw, and the
                 // message is shown with the table unchanged.
-                List<DataRow> rs = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
+                List<DataRow> selectedRows = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
 
-                DataTable newTable = new DataTable();
                 // Clone copies only the schema. Rows are re-added through ItemArray because a
                 // DataRow can belong to one table only. This filters just the rows already loaded;
                 // TotalCount and paging are not recomputed.
-                newTable = DataTable.Clone();
-                foreach (DataRow t in rs)
+                DataTable newTable = DataTable.Clone();
+                foreach (DataRow row in selectedRows)
                 {
-                    newTable.Rows.Add(t.ItemArray);
+                    newTable.Rows.Add(row.ItemArray);
                 }
 
                 DataTable = newTable;
@@ -464,11 +463,11 @@ namespace PAY.Client.ViewModels.Trading
 
                 // The selection is materialized first so rows are not removed from the collection
                 // being enumerated.
-                List<DataRow> rs = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
+                List<DataRow> selectedRows = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
 
-                foreach (DataRow t in rs)
+                foreach (DataRow row in selectedRows)
                 {
-                    DataTable.Rows.Remove(t);
+                    DataTable.Rows.Remove(row);
                 }
 
                 // The setter has no equality check, so assigning the same table raises the
@@ -492,13 +491,12 @@ namespace PAY.Client.ViewModels.Trading
                     return;
                 }
 
-                List<DataRow> rs = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
+                List<DataRow> selectedRows = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
 
-                DataTable newTable = new DataTable();
-                newTable = DataTable.Clone();
-                foreach (DataRow t in rs)
+                DataTable newTable = DataTable.Clone();
+                foreach (DataRow row in selectedRows)
                 {
-                    newTable.Rows.Add(t.ItemArray);
+                    newTable.Rows.Add(row.ItemArray);
                 }
 
                 SaveData = newTable;
@@ -547,9 +545,6 @@ namespace PAY.Client.ViewModels.Trading
         {
             try
             {
-                string sql = null;
-
-
                 string where = "";
 
                 // Placeholders are positional. Each filter appends its "?" and its value together,
@@ -668,7 +663,7 @@ namespace PAY.Client.ViewModels.Trading
                 // to PageSize*CurrentPage. With PageSize 20 and CurrentPage 3 that is rows 41 to
                 // 60. AccountType is chosen from the last five characters of the account; any
                 // other ending gets the last label in the decode.
-                sql = $@"
+                string sql = $@"
                     select * from (select aa.*,rownum as rn from (select t.id,
                            t.account_id,
                            t1.account,
@@ -702,8 +697,7 @@ namespace PAY.Client.ViewModels.Trading
                         {
                             DataTable = null;
                             IsLoading = true;
-                            var dt = DataRequest.Query(sql, paraList.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
-                            e.Result = dt;
+                            e.Result = DataRequest.Query(sql, paraList.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                         }
                         catch (Exception ex)
                         {
@@ -777,14 +771,14 @@ namespace PAY.Client.ViewModels.Trading
                 // the columns as the user arranged them.
                 string id = (string)grid.GetValue(Ext.ColumnManager.IdProperty);
 
-                ColumnSettingModel myFirstColumnModel = SerializeUtils.Deserialize<ColumnSettingModel>();
+                ColumnSettingModel columnSetting = SerializeUtils.Deserialize<ColumnSettingModel>();
                 List<Column> columns = new List<Column>();
 
-                if (myFirstColumnModel != null && id != null)
+                if (columnSetting != null && id != null)
                 {
-                    if (myFirstColumnModel.Setting.ContainsKey(id))
+                    if (columnSetting.Setting.ContainsKey(id))
                     {
-                        columns = myFirstColumnModel.Setting[id];
+                        columns = columnSetting.Setting[id];
                     }
                 }
 
@@ -841,7 +835,7 @@ namespace PAY.Client.ViewModels.Trading
                 var dlg = new ExportWindow();
                 (dlg.DataContext as ExportViewModel).DataSouce = DataTable;
                 (dlg.DataContext as ExportViewModel).Columns = gridColumns;
-                (dlg.DataContext as ExportViewModel).Name = Language.Get("Lang.Tilte.TransactionRecord"); ;
+                (dlg.DataContext as ExportViewModel).Name = Language.Get("Lang.Tilte.TransactionRecord");
                 dlg.Show();
 
             }

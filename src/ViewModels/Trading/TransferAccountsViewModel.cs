@@ -146,10 +146,10 @@ namespace PAY.Client.ViewModels.Trading
                     Memo = _memo
                 };                
                 var json = JsonConvert.SerializeObject(item);
-                Result<int?> ts = DataRequest.Post<int?>("/transfer", json, 60000, true);
+                Result<int?> result = DataRequest.Post<int?>("/transfer", json, 60000, true);
                 // Any status other than "success" counts as failure, and the server message is
                 // shown.
-                if (ts.Status == "success")
+                if (result.Status == "success")
                 {
                     MessageBox.Show(Language.Get("Lang.SaveSuccess"));                    
                     // Setting DialogResult closes the window; WPF only allows this when the window
@@ -158,7 +158,7 @@ namespace PAY.Client.ViewModels.Trading
                 }
                 else
                 {
-                    MessageBox.Show(Language.Get("Lang.SaveFailed") + " " + ts.Message);
+                    MessageBox.Show(Language.Get("Lang.SaveFailed") + " " + result.Message);
                 }
 
             }
