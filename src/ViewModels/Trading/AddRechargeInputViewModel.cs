@@ -413,12 +413,12 @@ namespace PAY.Client.ViewModels.Trading
                 {
                     int i = 0;
                     BankNameList = new ObservableCollection<Bank>();
-                    foreach (Dictionary<string, object> items in list)
+                    foreach (Dictionary<string, object> entry in list)
                     {
                         Bank bank = new Bank();
-                        string bankName = Converter.Convert<string>(items["bank"] == null ? "" : items["bank"]);
-                        string accountName = Converter.Convert<string>(items["accountname"] == null ? "" : items["accountname"]);
-                        string account = Converter.Convert<string>(items["account"] == null ? "" : items["account"]);
+                        string bankName = Converter.Convert<string>(entry["bank"] == null ? "" : entry["bank"]);
+                        string accountName = Converter.Convert<string>(entry["accountname"] == null ? "" : entry["accountname"]);
+                        string account = Converter.Convert<string>(entry["account"] == null ? "" : entry["account"]);
 
                         bank.BankName = bankName;
                         bank.AccountName = accountName;
@@ -476,8 +476,7 @@ namespace PAY.Client.ViewModels.Trading
                 if (fileDialog.ShowDialog() == true)
                 {
                     fs = new FileStream(fileDialog.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                    long byteLength = fs.Length;
-                    byte[] bs = new byte[byteLength];
+                    byte[] bs = new byte[fs.Length];
                     fs.Read(bs, 0, bs.Length);
                     fs.Position = 0;
                     Image image = System.Drawing.Image.FromStream(fs);
@@ -613,8 +612,8 @@ namespace PAY.Client.ViewModels.Trading
                     }
 
                 }
-                string opt = Newtonsoft.Json.JsonConvert.SerializeObject(item);
-                var res = DataRequest.Post<string>("/recharge/apply/add", opt, 60 * 1000, true);
+                string postData = Newtonsoft.Json.JsonConvert.SerializeObject(item);
+                var res = DataRequest.Post<string>("/recharge/apply/add", postData, 60 * 1000, true);
                 if (res.Status == "success")
                 {
                     MessageBox.Show(Language.Get("Lang.DoSuccess"));
@@ -641,8 +640,7 @@ namespace PAY.Client.ViewModels.Trading
                 List<object> variables = new List<object>();
                 variables.Add(Md5(b));
                 string sql = "select amount,status from t_recharge_apply where image_id= ?";
-                var dic = DataRequest.QueryDictionary(sql, variables.ToArray(),true);
-                return dic;
+                return DataRequest.QueryDictionary(sql, variables.ToArray(),true);
             }
             catch (Exception)
             {
@@ -704,7 +702,7 @@ namespace PAY.Client.ViewModels.Trading
                 MessageBox.Show(e.Message);
             }
             BackgroundWorker worker = new BackgroundWorker();
-            worker.RunWorkerCompleted += (sss, sse) =>
+            worker.RunWorkerCompleted += (sender, args) =>
             {
                 try
                 {
@@ -779,8 +777,8 @@ namespace PAY.Client.ViewModels.Trading
                 {
                     s = files[0];
                 }
-                var bitmap = System.Windows.Clipboard.GetDataObject();
-                if (bitmap.GetDataPresent(System.Windows.DataFormats.Bitmap))
+                var dataObject = System.Windows.Clipboard.GetDataObject();
+                if (dataObject.GetDataPresent(System.Windows.DataFormats.Bitmap))
                 {
                     img = System.Windows.Forms.Clipboard.GetImage();
                 }
@@ -835,12 +833,11 @@ namespace PAY.Client.ViewModels.Trading
                     }
 
                     //图片转换
-                    using (MemoryStream ms1 = new MemoryStream())
+                    using (MemoryStream ms = new MemoryStream())
                     {
-                        img.Save(ms1, System.Drawing.Imaging.ImageFormat.Jpeg);
-                        ms1.Flush();
-                        byte[] bs = new byte[ms1.ToArray().Length];
-                        bs = ms1.ToArray();
+                        img.Save(ms, System.Drawing.Imaging.ImageFormat.Jpeg);
+                        ms.Flush();
+                        byte[] bs = ms.ToArray();
                         ImageData = Convert.ToBase64String(bs);
                         ImageType = "image/jpeg";
                         img.Save(ImageName);

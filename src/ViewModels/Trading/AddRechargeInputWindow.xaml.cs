@@ -10,7 +10,7 @@ namespace PAY.Client.ViewModels.Trading
     public partial class AddRechargeInputWindow : Window
     {
         /// <summary>
-        /// This code-behind only loads the XAML and holds no logic.
+        /// This code-behind only hands the window's events on to the view model's commands.
         /// </summary>
         public AddRechargeInputWindow()
         {

@@ -339,17 +339,16 @@ namespace PAY.Client.ViewModels.Trading
                 PropertyInfo info = provider.GetType().GetProperty("BankAccount");
                 if (info != null)
                 {
-                    Dictionary<string, object> temp = (Dictionary<string, object>)info.GetValue(provider);
+                    Dictionary<string, object> bankAccountDic = (Dictionary<string, object>)info.GetValue(provider);
 
-                    if (temp == null)
+                    if (bankAccountDic == null)
                     {
                         return;
                     }
 
                     // A missing "CNY" key or a value without ToObject throws here. The empty catch
                     // below then leaves the bank list unset, and the detail still loads.
-                    var resultRows = temp["CNY"];
-                    List<Dictionary<string, object>> result = ((dynamic)resultRows).ToObject<List<Dictionary<string, object>>>();
+                    List<Dictionary<string, object>> result = ((dynamic)bankAccountDic["CNY"]).ToObject<List<Dictionary<string, object>>>();
 
                     if (result != null)
                     {
@@ -539,7 +538,7 @@ namespace PAY.Client.ViewModels.Trading
                 if (!string.IsNullOrWhiteSpace(ImageId))
                 {
                     //查询影像显示
-                    var localPath = (string)null;
+                    string localPath = null;
 
                     //加载状态
                     this.Loading = true;
@@ -573,8 +572,7 @@ namespace PAY.Client.ViewModels.Trading
                                 {
                                     // The server URL comes from the server.file.url app setting,
                                     // with the image id appended as the last path segment.
-                                    string s = FileServerURL + "/" + ImageId;
-                                    wc.DownloadFile(s, localPath);
+                                    wc.DownloadFile(FileServerURL + "/" + ImageId, localPath);
                                 }
                             }
 
@@ -607,16 +605,16 @@ namespace PAY.Client.ViewModels.Trading
                                     paramList.Add(Id);
                                     // Looks for another apply with the same image id. Its own row
                                     // is excluded by id, so a hit means the slip image is shared.
-                                    var sql3 = @"select amount,status from t_recharge_apply where image_id= ? and id <> ?";
+                                    var duplicateSql = @"select amount,status from t_recharge_apply where image_id= ? and id <> ?";
 
-                                    var result = DataRequest.QueryDictionary(sql3, paramList.ToArray(), true);
+                                    var result = DataRequest.QueryDictionary(duplicateSql, paramList.ToArray(), true);
                                     // Only a row with a non-null status triggers the notice. The
                                     // status value picks the localized status label shown in it.
                                     if (result != null && result["STATUS"] != null)
                                     {
                                         decimal? rowAmount = Converter.Convert<decimal?>(result["AMOUNT"]);
-                                        int? status1 = Converter.Convert<int?>(result["STATUS"]);
-                                        MessageBox.Show(Language.Get("Lang.Tip.Msg2", "Lang.Status.RechargeApply." + status1));
+                                        int? duplicateStatus = Converter.Convert<int?>(result["STATUS"]);
+                                        MessageBox.Show(Language.Get("Lang.Tip.Msg2", "Lang.Status.RechargeApply." + duplicateStatus));
                                     }
                                 }
                                 else
@@ -666,11 +664,11 @@ namespace PAY.Client.ViewModels.Trading
                 string CREDIT_NUMBER = Converter.Convert<string>(this.Data["CREDIT_NUMBER"]);
                 if (!string.IsNullOrEmpty(CREDIT_NUMBER))
                 {
-                    List<object> paramList3 = new List<object>();
-                    paramList3.Add(CREDIT_NUMBER.Trim());
-                    var sql3 = @"select id from T_RECEIPT where DOC_NUM= ?";
+                    List<object> paramList = new List<object>();
+                    paramList.Add(CREDIT_NUMBER.Trim());
+                    var sql = @"select id from T_RECEIPT where DOC_NUM= ?";
 
-                    var dtCheck = DataRequest.Query(sql3, paramList3.ToArray(), DataColumnUtils.IsSelectedDefaultFalse,true);
+                    var dtCheck = DataRequest.Query(sql, paramList.ToArray(), DataColumnUtils.IsSelectedDefaultFalse,true);
                     if (dtCheck != null && dtCheck.Rows.Count > 0)
                     {
                         MessageBoxResult confirm = MessageBox.Show(Language.Get("Lang.Message.RechargeInput.1"), Language.Get("Lang.Title.Hint"), MessageBoxButton.OKCancel, MessageBoxImage.Question);

@@ -515,14 +515,13 @@
                  }
                  // Boolean.Parse throws when IsSelected is not "True" or "False", for example when
                  // it is empty. The catch below then shows the message.
-                 var numbers = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).ToList();
-                 DataTable dataTable = new DataTable();
+                 var selectedRows = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).ToList();
                  // Clone copies only the columns. Rows are added from ItemArray, so the kept rows
                  // are new rows in a new table, apart from the old one.
-                 dataTable = DataTable.Clone();
-                 foreach (var num in numbers)
+                 DataTable dataTable = DataTable.Clone();
+                 foreach (var row in selectedRows)
                  {
-                     dataTable.Rows.Add(num.ItemArray);
+                     dataTable.Rows.Add(row.ItemArray);
                  }
                  DataTable = dataTable;
              }
@@ -547,10 +546,10 @@
                  }
                  // The list is materialised before removing, so the rows are not enumerated while
                  // the table changes.
-                 var numbers = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).ToList();
-                 foreach (var num in numbers)
+                 var selectedRows = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).ToList();
+                 foreach (var row in selectedRows)
                  {
-                     DataTable.Rows.Remove(num);
+                     DataTable.Rows.Remove(row);
                  }
                  // Assigning the same table raises DataTable change again, because the setter
                  // always notifies. This lets the grid refresh after the removals.
@@ -578,12 +577,11 @@
                  }
                  // Selected rows are copied into SaveData, and the grid's own table is left as it
                  // is.
-                 var numbers = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).ToList();
-                 DataTable dataTable = new DataTable();
-                 dataTable = DataTable.Clone();
-                 foreach (var num in numbers)
+                 var selectedRows = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).ToList();
+                 DataTable dataTable = DataTable.Clone();
+                 foreach (var row in selectedRows)
                  {
-                     dataTable.Rows.Add(num.ItemArray);
+                     dataTable.Rows.Add(row.ItemArray);
                  }
                  SaveData = dataTable;
              }
@@ -760,8 +758,7 @@
                              DataTable = null;
                              IsLoading = true;
  
-                             var d = DataRequest.Query(sqlString, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
-                             e.Result = d;
+                             e.Result = DataRequest.Query(sqlString, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
  
                          }
                          catch (Exception ex)
@@ -821,8 +818,8 @@
                  // At least one checked row is required, but the detail opened is the current Row,
                  // which need not be one of the checked rows. A null DataTable throws here and
                  // ends in the message box.
-                 var rows = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).Select(i => i["ID"].ToString()).ToList();
-                 if (rows.Count == 0)
+                 var selectedIds = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).Select(i => i["ID"].ToString()).ToList();
+                 if (selectedIds.Count == 0)
                  {
                      MessageBox.Show(Language.Get("Lang.PleaseCheckTheSata"));
                      return;
@@ -859,11 +856,11 @@
                  {
                      // A selected row with a non-zero status stops the whole batch before anything
                      // is sent. A null status counts as deletable.
-                     var result2 = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).Select(i => Converter.Convert<int?>(i["STATUS"])).ToList();
+                     var statuses = DataTable.AsEnumerable().Where(i => Boolean.Parse(i["IsSelected"].ToString())).Select(i => Converter.Convert<int?>(i["STATUS"])).ToList();
  
-                     foreach (var res in result2)
+                     foreach (var status in statuses)
                      {
-                         if (res.HasValue && res != 0)
+                         if (status.HasValue && status != 0)
                          {
                              //已审核  增加不能删除
                              MessageBox.Show(Language.Get("Lang.Tip.Msg1"));
@@ -880,8 +877,8 @@
                              // timeout of 60 * 1000 gives 60000 ms.
                              DeleteIDs.Add(long.Parse(id.ToString()));
                          }
-                         String test1 = JsonConvert.SerializeObject(DeleteIDs);
-                         var result = DataRequest.Post<int?>("/recharge/apply/delete", test1, 60 * 1000, true);//超时1分钟，可能一次性处理数据较多
+                         String postData = JsonConvert.SerializeObject(DeleteIDs);
+                         var result = DataRequest.Post<int?>("/recharge/apply/delete", postData, 60 * 1000, true);//超时1分钟，可能一次性处理数据较多
                          // The list is reloaded only when the server reports success. On failure,
                          // the server message is appended to the notice.
                          if (result.Status == "success")
@@ -915,9 +912,9 @@
              try
              {
                  var window = new AddRechargeInputWindow();
-                 var Boolean = window.ShowDialog();
+                 var result = window.ShowDialog();
                  // The list is reloaded only when the add dialog returns true.
-                 if (Boolean == true)
+                 if (result == true)
                  {
                      Query();
                  }
