@@ -570,16 +570,15 @@ namespace PAY.Client.ViewModels.Trading
                     return;
                 }
                 // 保留选中项
-                var SelectedItems = DataTable.AsEnumerable().Where(i =>bool.Parse(i["IsSelected"].ToString())).ToList();
+                var selectedRows = DataTable.AsEnumerable().Where(i =>bool.Parse(i["IsSelected"].ToString())).ToList();
 
-                DataTable SelectData = new DataTable();
                 // Clone copies only the columns. Rows are copied by value through ItemArray, so
                 // the kept rows belong to a new table, and an empty selection yields an empty
                 // table with the same columns.
-                SelectData = DataTable.Clone();
-                foreach (var value in SelectedItems)
+                DataTable SelectData = DataTable.Clone();
+                foreach (var row in selectedRows)
                 {
-                    SelectData.Rows.Add(value.ItemArray);
+                    SelectData.Rows.Add(row.ItemArray);
                 }
                 DataTable = SelectData;
             }
@@ -601,11 +600,11 @@ namespace PAY.Client.ViewModels.Trading
                     return;
                 }
                 // 移除选中项
-                var SelectedItems = DataTable.AsEnumerable().Where(i =>bool.Parse(i["IsSelected"].ToString())).ToList();
+                var selectedRows = DataTable.AsEnumerable().Where(i =>bool.Parse(i["IsSelected"].ToString())).ToList();
 
-                foreach (var value in SelectedItems)
+                foreach (var row in selectedRows)
                 {
-                    DataTable.Rows.Remove(value);
+                    DataTable.Rows.Remove(row);
                 }
                 // Assigning the same table raises PropertyChanged, so the bound grid refreshes
                 // after the removals.
@@ -629,14 +628,13 @@ namespace PAY.Client.ViewModels.Trading
                     return;
                 }
                 // 保留选中项
-                var SelectedItems = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
+                var selectedRows = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
                 // The copy is detached from DataTable, so later Keep or Remove actions on the grid
                 // do not alter the saved set.
-                DataTable SelectData = new DataTable();
-                SelectData = DataTable.Clone();
-                foreach(var value in SelectedItems)
+                DataTable SelectData = DataTable.Clone();
+                foreach(var row in selectedRows)
                 {
-                    SelectData.Rows.Add(value.ItemArray);
+                    SelectData.Rows.Add(row.ItemArray);
                 }
                 SaveData = SelectData;
             }
@@ -766,7 +764,7 @@ namespace PAY.Client.ViewModels.Trading
                 // logged-in user's name.
                 if (UserPermition.HasPermition("Q_Amount"))
                 {
-                    var login = SerializeUtils.Get<LoginSettingModel>(); ;
+                    var login = SerializeUtils.Get<LoginSettingModel>();
                     parameters.Add(login.Name);
                     condition += " and ( a.manager_name = ? )";
                 }
@@ -836,10 +834,9 @@ namespace PAY.Client.ViewModels.Trading
                             IsLoading = true;
                             // The selection commands below read an "IsSelected" column from each
                             // returned row.
-                            var table = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                             // If the query throws, e.Result stays null. The completed handler then
                             // sets DataTable to null and still turns IsLoading off.
-                            e.Result = table;
+                            e.Result = DataRequest.Query(sql, parameters.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                         }
                         catch (Exception ex)
                         {

@@ -722,8 +722,7 @@ namespace PAY.Client.ViewModels.Trading
                         {                            
                             DataTable = null;                          
                             IsLoading = true;                         
-                            System.Data.DataTable dataTable = PAY.Client.Utils.DataRequest.Query(sql, parameter.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);                          
-                            e.Result = dataTable;
+                            e.Result = PAY.Client.Utils.DataRequest.Query(sql, parameter.ToArray(), DataColumnUtils.IsSelectedDefaultFalse, true);
                         }
                         catch (Exception ex)
                         {
@@ -810,10 +809,9 @@ namespace PAY.Client.ViewModels.Trading
                 // Each row's IsSelected must parse as a boolean. A missing column, or a value such
                 // as DBNull, throws and is shown as a message.
                 List<DataRow> rows = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
-                DataTable dt = new DataTable();
                 // Clone copies the schema only. Rows are copied by value into the new table, so
                 // the current table is left untouched.
-                dt = DataTable.Clone();
+                DataTable dt = DataTable.Clone();
                 foreach (DataRow dr in rows)
                 {
                     dt.Rows.Add(dr.ItemArray);
@@ -864,8 +862,7 @@ namespace PAY.Client.ViewModels.Trading
                     return;
                 }
                 List<DataRow> rows = DataTable.AsEnumerable().Where(i => bool.Parse(i["IsSelected"].ToString())).ToList();
-                DataTable dt = new DataTable();
-                dt = DataTable.Clone();
+                DataTable dt = DataTable.Clone();
                 foreach (DataRow dr in rows)
                 {
                     dt.Rows.Add(dr.ItemArray);
@@ -977,7 +974,7 @@ namespace PAY.Client.ViewModels.Trading
                 columns.Add(new global::Export.ExcelGridTextColumn(Language.Get("Lang.CollectionAccount"), "COLLECTION_ACCOUNT"));
                 columns.Add(new global::Export.ExcelGridTextColumn(Language.Get("Lang.ReceiptWay"), "PAY_WAY", value =>
                 {
-                    return ResourceUtils.Enum("ReceiptWay", value); ;
+                    return ResourceUtils.Enum("ReceiptWay", value);
                 }));
                 columns.Add(new global::Export.ExcelGridTextColumn(Language.Get("Lang.ReceiptDescription"), "DESCRIPTION"));
                 columns.Add(new global::Export.ExcelGridTextColumn(Language.Get("Lang.Operator"), "CREATE_USER"));
